@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+using softhubVersion;
+
+namespace SofthubInstaller
+{
+    public partial class secondWindow : Form
+    {
+    }
+}

@@ -1,0 +1,170 @@
+using Hypocrite.Core.Container;
+using Hypocrite.Core.Logging.Interfaces;
+using GalnoNia.Backend.Database.Services.Interfaces;
+using GalnoNia.Backend.Services.Models;
+using GalnoNia.Native.Services;
+using GalnoNia.Native.Utils;
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace GalnoNia.Backend.Services;
+
+public class SoftHubUpdater
+{
+    [Injection]
+    private IAppService AppService { get; set; }
+
+    [Injection]
+    private DownloadService DownloadService { get; set; }
+
+    [Injection]
+    private DirectoryService DirectoryService { get; set; }
+
+    [Injection]
+    private ILoggingService LoggingService { get; set; }
+
+    public event Action<DownloadData> DownloadChanged;
+
+    public async void TryUpdateSoftHub(Action showUpdateDialog)
+    {
+        try
+        {
+            var softHub = await AppService.GetSoftHubProduct();
+            var currentSoftHubDir = Environment.CurrentDirectory;
+
+            var tmpSoftHubDir = currentSoftHubDir.TrimEnd('/')
+                    .TrimEnd('\\') +
+                "/temp_softhub_update";
+            LoggingService.Info("Current tmp folder is: " + tmpSoftHubDir);
+            DirectoryService.DeleteEverythingUnderDirectory(tmpSoftHubDir);
+
+            if (softHub == null) return;
+
+            if (!PlatformUtils.IsRunningInsideSnap &&
+                await DownloadService.IsUpdateAvailable(softHub, currentSoftHubDir))
+            {
+                showUpdateDialog?.Invoke();
+
+                await DownloadService.DownloadApp(softHub, true, false, currentSoftHubDir,
+                    tmpSoftHubDir,
+                    DownloadChanged, CancellationToken.None);
+
+                Thread.Sleep(2000);
+
+                UpdateUpdater(tmpSoftHubDir,
+                    currentSoftHubDir.TrimEnd('/').TrimEnd('\\'));
+
+                RunUpdater();
+
+                if (Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime
+                    desktop)
+                    desktop.Shutdown();
+                else
+                    Environment.Exit(0);
+            }
+        }
+        catch (Exception e)
+        {
+            LoggingService.Error("Errors while updating SoftHub: ", e);
+        }
+    }
+
+    private void UpdateUpdater(string source, string destination)
+    {
+        if (!Directory.Exists(source)) return;
+
+        source = source.TrimEnd('/').TrimEnd('\\');
+
+        var filesPaths = Directory.GetFiles(source, "*", SearchOption.AllDirectories);
+
+        var filesPathsLength = filesPaths.Length;
+        for (var i = 0; i < filesPathsLength; i++)
+        {
+            var path = filesPaths[i];
+            var relativePath = Path.GetRelativePath(source, path).Trim('/').Trim('\\');
+
+            if (relativePath.Contains("updater__"))
+            {
+                LoggingService.Info(
+                    $"Updating {"GalnoNia.Updater"}... Real path: {path}, Relative: {relativePath}");
+
+                var resultPath = destination + '/' + relativePath;
+
+                try
+                {
+                    var directory = Path.GetDirectoryName(resultPath);
+                    if (!Directory.Exists(directory)) Directory.CreateDirectory(directory);
+                    File.Copy(path, resultPath, true);
+                }
+                catch (Exception e)
+                {
+                    LoggingService.Error("Error while swapping the file: " + path + ": \n", e);
+                }
+            }
+        }
+
+        LoggingService.Info("Done updating SoftHub.Updater");
+    }
+
+    private void RunUpdater()
+    {
+        var currentSoftHubDir = Environment.CurrentDirectory;
+
+        var updaterPath =
+            $"{currentSoftHubDir.TrimEnd('/').TrimEnd('\\')}/{"updater__"}/{"GalnoNia.Updater"}{PlatformUtils.GetExtensionStabled(true)}";
+
+        LoggingService.Info("Trying to run updater under the path: " + updaterPath);
+        if (File.Exists(updaterPath))
+        {
+            if (PlatformUtils.IsWindows())
+            {
+                var updaterPathPathVar = updaterPath;
+                var process = new Process
+                {
+                    StartInfo =
+                    {
+                        RedirectStandardOutput = false,
+                        Verb = "runas",
+                        FileName = updaterPathPathVar
+                    }
+                };
+                process.Start();
+
+                LoggingService.Info("Windows updater started by path: " + updaterPath);
+            }
+            else if (PlatformUtils.IsLinux() || PlatformUtils.IsOSX())
+            {
+                if (PlatformUtils.IsOSX())
+                {
+                    var iconRootUpdater =
+                        $"{currentSoftHubDir.TrimEnd('/').TrimEnd('\\') + "/updater__"}/logo.icns";
+                    if (File.Exists(iconRootUpdater))
+                        try
+                        {
+                            MacIconHelper.SetIconForFile(iconRootUpdater, updaterPath);
+                        }
+                        catch (Exception e)
+                        {
+                            LoggingService.Error("Icns file for app updater not found:", e);
+                        }
+                }
+
+                var linuxUpdaterProcess = new ProcessStartInfo
+                {
+                    FileName = "/bin/bash",
+                    UseShellExecute = false,
+                    RedirectStandardOutput = false,
+                    ArgumentList = { "-c", "\"$0\"", updaterPath }
+                };
+
+                Process.Start(linuxUpdaterProcess);
+
+                LoggingService.Info("Linux/MacOS updater started by path: " + updaterPath);
+            }
+        }
+    }
+}
