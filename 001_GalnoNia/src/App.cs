@@ -18,7 +18,7 @@ using GalnoNia.Backend.Services;
 using GalnoNia.Backend.Services.Interfaces;
 using GalnoNia.Backend.Utils;
 using GalnoNia.Views;
-using SoftHub.Modules;
+using GalnoNia.Modules;
 using GalnoNia.Native.Interfaces;
 using GalnoNia.Native.Utils;
 using GalnoNia.NativeConcrete.Utils;
@@ -42,7 +42,7 @@ namespace GalnoNia
             // The app assembly is given the list of available languages; the backend assembly
             // passes null and only contributes its strings.
             LocalizationManager.InitializeExternal(System.Reflection.Assembly.GetExecutingAssembly(), AppStaticData.AvailableLanguages);
-            LocalizationManager.InitializeExternal(System.Reflection.Assembly.Load("SoftHub.Backend"), null);
+            LocalizationManager.InitializeExternal(System.Reflection.Assembly.Load("GalnoNia.Backend"), null);
 
             // The working directory is set before XAML loading and base initialization, so
             // relative paths used from here on resolve against the chosen folder.
@@ -97,7 +97,7 @@ namespace GalnoNia
 
             containerRegistry.RegisterInstance<BaseWindowSettings> (new BaseWindowSettings { 
                 ProductName = "SoftHub", 
-                LogoImage = "avares://SoftHub/Resources/logo.png",
+                LogoImage = "avares://GalnoNia/Resources/logo.png",
                 SmoothAppear = true, 
                 WindowProgressVisibility = Hypocrite.Core.Utils.Visibility.Collapsed
             });
@@ -107,8 +107,8 @@ namespace GalnoNia
             containerRegistry.RegisterInstance<IThemeSwitcherService<Theme>>(new ThemeSwitcherService<Theme>(Theme.Light){
                 NameOfDictionary = "ThemeHolder",
                 ThemeSources = new System.Collections.Generic.Dictionary<Theme, string> {
-                    {Theme.Dark, "avares://SoftHub/Resources/Themes/DarkTheme.axaml"},
-                    {Theme.Light, "avares://SoftHub/Resources/Themes/LightTheme.axaml"}
+                    {Theme.Dark, "avares://GalnoNia/Resources/Themes/DarkTheme.axaml"},
+                    {Theme.Light, "avares://GalnoNia/Resources/Themes/LightTheme.axaml"}
                 }
             });   
             containerRegistry.RegisterSingleton<IThemeSwitcherWrapperService, ThemeSwitcherWrapperService>();
@@ -133,17 +133,17 @@ namespace GalnoNia
             {
                 // Preview variants use the same factory as their release platform.
                 case PlatformType.Windows:
-                case PlatformType.Windows_Preview:
+                case PlatformType.Windows32:
                     serviceFactory = new WinServiceFactory();
                     break;
                 
                 case PlatformType.Linux:
-                case PlatformType.Linux_X86:
+                case PlatformType.LinuxArm64:
                     serviceFactory = new LinuxServiceFactory();
                     break;
                 
-                case PlatformType.OSX:
-                case PlatformType.OSX_Preview:
+                case PlatformType.MacOS:
+                case PlatformType.MacOSArm64:
                     serviceFactory = new MacServiceFactory();
                     break;
             }

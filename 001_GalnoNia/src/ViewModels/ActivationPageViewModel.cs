@@ -202,7 +202,7 @@ namespace GalnoNia.ViewModels
             {
                 DialogService.ShowMessageDialog(LocalizationManager.GetValue("ActivationPage.EnterAccount"),
                     LocalizationManager.GetValue("ActivationPage.EnterAccountDesc"), 
-                    DialogButtons.Ok, null);
+                    DialogButtons.OK, null);
             }
             else
             {

@@ -17,12 +17,4 @@ public partial class LoadingWindowView : Window, IPreviewWindow
         // Close must run on the UI thread; Invoke blocks the caller until done.
         Dispatcher.UIThread.Invoke(() => this.Close());
     }
-
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

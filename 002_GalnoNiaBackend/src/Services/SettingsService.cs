@@ -48,8 +48,8 @@ public class SettingsService : ISettingsService
                 
                 _currentSettings = _defaultSettings.Clone() as JsonSettings;
                 
-                SaveSettings();
                 ApplySettings();
+                SaveSettings();
             }
         });
     }

@@ -4,7 +4,6 @@ using Hypocrite.Core.Container;
 using Hypocrite.Core.Extensions;
 using Hypocrite.Core.Interfaces;
 using Hypocrite.Core.Logging.Interfaces;
-using GalnoNia.Backend.Helpers;
 using GalnoNia.Backend.Services.Events;
 using GalnoNia.Backend.Services.Requests;
 using Prism.Events;
@@ -18,7 +17,6 @@ using System.Net.Sockets;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using GalnoNia.Backend.Database.Enums;
 
 namespace GalnoNia.Backend.Services;
 

@@ -1,4 +1,5 @@
 using Avalonia.Data.Converters;
+using SharpCompress.Readers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,7 +76,7 @@ namespace GalnoNia.Backend.Utils
                 builder.Append(delimiter);
                 builder.Append(item.Key);
                 builder.Append('=');
-                builder.Append(item.Value);
+                builder.Append(Uri.EscapeDataString(item.Value));
 
                 firstParamAdded = true;
             }
@@ -162,12 +163,12 @@ namespace GalnoNia.Backend.Utils
         public static string GetPlatformFolderName()
             => Native.Utils.PlatformUtils.GetPlatformType() switch
             {
-                Native.DataHolders.PlatformType.win => "win",
-                Native.DataHolders.PlatformType.win32 => "win32",
-                Native.DataHolders.PlatformType.linux => "linux",
-                Native.DataHolders.PlatformType.linux_arm64 => "linuxarm64",
-                Native.DataHolders.PlatformType.mac => "mac",
-                Native.DataHolders.PlatformType.mac_arm64 => "macarm64",
+                Native.DataHolders.PlatformType.Windows => "win",
+                Native.DataHolders.PlatformType.Windows32 => "win32",
+                Native.DataHolders.PlatformType.Linux => "linux",
+                Native.DataHolders.PlatformType.LinuxArm64 => "linuxarm64",
+                Native.DataHolders.PlatformType.MacOS => "mac",
+                Native.DataHolders.PlatformType.MacOSArm64 => "macarm64",
                 _ => "unknown",
             };
 

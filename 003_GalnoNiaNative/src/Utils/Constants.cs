@@ -9,7 +9,7 @@ public static class Constants
   public const string COMPUTED_HASH_FILENAME = "computed_hash.json";
   public const string TMP_COMPUTED_HASH_FILENAME = "tmp_computed_hash.json";
 
-  public const string API_URL = "https://api.example/api";
+  public static readonly string API_URL = Environment.GetEnvironmentVariable("GALNONIA_API_URL") ?? "https://api.example/api";
 
   /// <summary>
   /// This includes the leading dot, unlike the file-name constants around it.

@@ -1,6 +1,6 @@
 using Hypocrite.Core.Interfaces.Presentation;
 using Prism.Ioc;
-using SoftHub.CommonDesktop.Views;
+using GalnoNia.CommonDesktop.Views;
 using GalnoNia.Native.Interfaces;
 using GalnoNia.Native.Utils;
 using GalnoNia.NativeConcrete.Services;

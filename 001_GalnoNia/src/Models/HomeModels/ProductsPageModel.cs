@@ -171,7 +171,8 @@ public class ProductsPageModel : BindableObject, IDisposable
         var uri = files[0].Path;
 
         // Get exec path without slashes
-        var execPathSplitted = product.ExecPath.Trim('/').Trim('\\').Split('/');
+        // GetFirstPathPart matches parts[0] against the last segment, so the parts go last first.
+        var execPathSplitted = Enumerable.Reverse(product.ExecPath.Trim('/').Trim('\\').Split('/')).ToArray();
 
         // Get path without an extension
         var pathWithoutExtension = DirectoryService.GetPathWithoutFileExtension(uri.AbsolutePath);
@@ -214,7 +215,7 @@ public class ProductsPageModel : BindableObject, IDisposable
         {
             switch (da.UpdateType)
             {
-                case DownloadUpdateType.Validation:
+                case DownloadUpdateType.Validating:
                     {
                         product.DownloadSpeed = LocalizationManager.GetValue("ProductsPage.UpdateValidating");
                         break;
@@ -224,7 +225,7 @@ public class ProductsPageModel : BindableObject, IDisposable
                         product.DownloadSpeed = CommonHelper.PrettifyDownloadSpeed(da.DownloadSpeed);
                         break;
                     }
-                case DownloadUpdateType.Percentage:
+                case DownloadUpdateType.Progress:
                     {
                         // Update progress bar data
                         if (isUpdate)
@@ -235,7 +236,7 @@ public class ProductsPageModel : BindableObject, IDisposable
 
                         break;
                     }
-                case DownloadUpdateType.BytesCount:
+                case DownloadUpdateType.Diff:
                     {
                         if (isUpdate)
                         {
@@ -332,7 +333,7 @@ public class ProductsPageModel : BindableObject, IDisposable
     /// </summary>
     public void TrySetImageOnMac(JsonProduct pr)
     {
-        if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSNative)
+        if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSArm64)
         {
             var icnsFilePath = $"{pr.PathToFolder}/logo.icns";
             if (File.Exists(icnsFilePath))
@@ -340,7 +341,7 @@ public class ProductsPageModel : BindableObject, IDisposable
                 try
                 {
                     var executablePath = $"{pr.PathToFolder}{pr.ExecPath}";
-                    MacIconHelper.SetIconForFile(logoIcnsFilePath: icnsFilePath, executableFilePath: executablePath);
+                    MacIconHelper.SetIconForFile(icnsFilePath, executablePath);
                 }
                 catch (Exception ex)
                 {
@@ -356,7 +357,7 @@ public class ProductsPageModel : BindableObject, IDisposable
     public void HandleAppStop(CommonProduct product)
     {
         string processName = product.ProcessName;
-        if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSNative)
+        if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSArm64)
         {
             // In MacOS .net 8 process returns 15 letters max
             if (product.ProcessName.Length > 15)
@@ -454,7 +455,7 @@ public class ProductsPageModel : BindableObject, IDisposable
 
                     // In MacOS .net process returns 15 letters max
                     string processName = product.ProcessName;
-                    if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSNative)
+                    if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSArm64)
                     {
                         // In MacOS .net 8 process returns 15 letters max
                         if (product.ProcessName.Length > 15)

@@ -5,10 +5,12 @@ using Avalonia.Input;
 using Avalonia.VisualTree;
 using Hypocrite.Core.Container;
 using Hypocrite.Core.Extensions;
+using Hypocrite.Extensions;
 using Hypocrite.Core.Interfaces;
 using Hypocrite.Core.Mvvm.Attributes;
 using Hypocrite.Localization;
 using Hypocrite.Mvvm;
+using Prism.Commands;
 using Prism.Services.Dialogs;
 using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.Database.Services.Interfaces;
@@ -19,6 +21,16 @@ namespace GalnoNia.ViewModels.DialogViewModels
 {
     public class ParentManageDialogViewModel : DialogViewModelBase
     {
+        private IDisposable _selectedGroupSubscription;
+
+        public ParentManageDialogViewModel()
+        {
+            OKCommand = new DelegateCommand(TryNormalCloseDialog);
+            CancelCommand = new DelegateCommand(() => CloseDialog(ButtonResult.Cancel));
+            ResetChildLicenseCommand = new DelegateCommand<ChildLicense>(OnResetChildLicenseCommand);
+            _selectedGroupSubscription = this.WhenPropertyChanged(x => x.SelectedGroup).Subscribe(GroupSelectionChanged);
+        }
+
         public override void OnViewReady()
         {
             base.OnViewReady();
@@ -37,7 +49,9 @@ namespace GalnoNia.ViewModels.DialogViewModels
             AvailableGroups.AddRange(Enumerable.Range(0, tClass.GroupAmount));
             IsRealParent = await LicenseService.IsParentLicense(Product, AccessType);
             AccessKey = tClass.ParentKey;
-            SelectedGroup = AvailableGroups.FirstOrDefault(x => x == tClass.CurrentAvailableGroup);
+            var group = AvailableGroups.FirstOrDefault(x => x == tClass.CurrentAvailableGroup);
+            // An unchanged group raises nothing, so the list is loaded here then.
+            if (SelectedGroup == group) await UpdateLicenseList(); else SelectedGroup = group;
             ProgressService.RemoveWaiter();
         }
 

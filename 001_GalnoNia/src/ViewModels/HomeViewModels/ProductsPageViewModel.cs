@@ -219,7 +219,7 @@ public class ProductsPageViewModel : ViewModelBase, IDisposable
         product.IsDownloading = true;
         product.IsUpdating = true;
         
-        await Model.HandleAppInstall(product: product, isUpdate: true);
+        await Model.HandleAppInstall(folders: null, product: product, isUpdate: true);
         await InitTaskAsync();
         
         product.DisableButtons = false;

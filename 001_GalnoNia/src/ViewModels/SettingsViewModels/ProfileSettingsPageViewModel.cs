@@ -83,7 +83,7 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
     public ProfileSettingsPageViewModel()
     {
         // Loaded once and reused whenever no account picture is available.
-        _guestProfileImage = new Bitmap(AssetLoader.Open(new Uri("avares://SoftHub/Resources/Images/DefaultUserImage2.png")));
+        _guestProfileImage = new Bitmap(AssetLoader.Open(new Uri("avares://GalnoNia/Resources/Images/DefaultUserImage2.png")));
 
         EditLoginCommand = new DelegateCommand(OnEditLoginCommand);
         EditNicknameCommand = new DelegateCommand(OnEditNicknameCommand);

@@ -3,9 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Media;
 using Avalonia.Threading;
-using SoftHub.Constants;
 using GalnoNia.Interfaces.Home;
-using GalnoNia.ViewModels.Base;
 using GalnoNia.ViewModels.HomeViewModels;
 
 namespace GalnoNia.Views.HomeViews;

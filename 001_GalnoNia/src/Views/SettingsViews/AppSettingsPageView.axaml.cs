@@ -2,7 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 using GalnoNia.Interfaces.Settings;
-using GalnoNia.ViewModels.Settings;
+using GalnoNia.ViewModels.SettingsViewModels;
 
 namespace GalnoNia.Views.SettingsViews;
 

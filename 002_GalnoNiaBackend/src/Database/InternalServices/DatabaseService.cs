@@ -3,6 +3,7 @@ using GalnoNia.Backend.Database.InternalServices.Interfaces;
 using GalnoNia.Backend.Services.Interfaces;
 using GalnoNia.Backend.Services.Requests;
 using GalnoNia.Backend.Utils;
+using GalnoNia.Native.Utils;
 
 namespace GalnoNia.Backend.Database.InternalServices;
 
@@ -45,7 +46,7 @@ internal class DatabaseService : IDatabaseService
         // ".../api/apps".
         if (request.Url == null)
         {
-            request.Url = "https://server.example/api" + method;
+            request.Url = Constants.API_URL + method;
         }
     }
 

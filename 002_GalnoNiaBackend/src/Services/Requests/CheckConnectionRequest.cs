@@ -1,6 +1,7 @@
 using GalnoNia.Backend.Database.InternalServices.Interfaces;
 using GalnoNia.Backend.DataHolders;
 using GalnoNia.Backend.Utils;
+using GalnoNia.Native.Utils;
 using Hypocrite.Core.Logging.Interfaces;
 using System;
 using System.Collections.Specialized;
@@ -14,7 +15,7 @@ namespace GalnoNia.Backend.Services.Requests;
 internal class
     CheckConnectionRequest : BaseRequest
 {
-    public static string CheckConnectionUrl { get; private set; } = "https://service.example";
+    public static string CheckConnectionUrl { get; private set; } = Constants.API_URL + DatabaseMethods.HelpersCheckInternetConnection;
 
     /// <summary>
     ///     Method for configuring url addresses
@@ -22,7 +23,7 @@ internal class
     /// <param name="databaseService"></param>
     public static void CalcConnectionUrl(IDatabaseService databaseService)
     {
-        var notRatedUrl = "https://service.example/api" + DatabaseMethods.HelpersCheckInternetConnection;
+        var notRatedUrl = Constants.API_URL + DatabaseMethods.HelpersCheckInternetConnection;
 
         var data = new NameValueCollection();
         databaseService.PrepareDataRequest(data);

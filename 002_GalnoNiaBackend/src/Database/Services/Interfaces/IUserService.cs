@@ -1,6 +1,5 @@
 using GalnoNia.Backend.Database.InternalServices.Interfaces;
 using GalnoNia.Backend.Database.Models;
-using GalnoNia.Backend.Database.Services.Implementations;
 
 namespace GalnoNia.Backend.Database.Services.Interfaces;
 

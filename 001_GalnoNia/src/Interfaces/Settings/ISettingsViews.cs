@@ -1,0 +1,12 @@
+using Hypocrite.Core.Interfaces.Presentation;
+
+namespace GalnoNia.Interfaces.Settings
+{
+    public interface IProfileSettingsView : IView
+    {
+    }
+
+    public interface IAppSettingsView : IView
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace GalnoNia.Views.OtherViews;
+
+public partial class ToolTipView : UserControl
+{
+    public ToolTipView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Hypocrite.Core.Container;
+using Hypocrite.Core.Logging.Interfaces;
+using GalnoNia.Native.Interfaces;
+
+namespace GalnoNia.NativeConcrete.Services;
+
+/// <summary>
+/// Gives the user name and a machine identifier: the SHA-1 hex of /etc/machine-id.
+/// </summary>
+public class LinuxManagementService : IManagementService
+{
+    private SecureString? _securedId;
+
+    [Injection]
+    private ILoggingService LoggingService { get; set; }
+
+    public string GetIdentifier()
+    {
+        return new NetworkCredential("", _securedId).Password;
+    }
+
+    public string GetPcName()
+    {
+        return Environment.UserName;
+    }
+
+    public async Task InitTaskAsync()
+    {
+        await Task.Run(() =>
+        {
+            var id = string.Empty;
+
+            try
+            {
+                // Older systems keep the id only in the dbus folder.
+                var path = File.Exists("/etc/machine-id") ? "/etc/machine-id" : "/var/lib/dbus/machine-id";
+                id = File.ReadAllText(path).Trim();
+            }
+            catch (Exception e)
+            {
+                LoggingService?.Error("Error while reading machine id on linux:", e);
+            }
+
+            // As on Windows, a failed read still gives an identifier: the hash of an empty string.
+            var data = SHA1.HashData(Encoding.UTF8.GetBytes(id));
+            _securedId = new NetworkCredential("", string.Join("", data.Select(b => b.ToString("x2")))).SecurePassword;
+        });
+    }
+}

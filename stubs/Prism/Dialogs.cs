@@ -1,0 +1,36 @@
+// Stands in for Prism.Services.Dialogs: the dialog result types and the dialog service interface.
+using Avalonia.Controls;
+
+namespace Prism.Services.Dialogs
+{
+    public enum ButtonResult
+    {
+        None = 0,
+        OK,
+        Cancel,
+        Yes,
+        No,
+        Abort,
+        Retry,
+        Ignore
+    }
+
+    public class DialogResult<T>
+    {
+        public ButtonResult Result { get; set; }
+
+        public T Value { get; set; }
+    }
+
+    public interface IDialogService
+    {
+        /// <summary>
+        /// Creates TView (its XAML auto-wires the view model), calls init with the view's DataContext
+        /// as TViewModel, shows the view in its own borderless window over owner (the desktop main
+        /// window when null) and, when the view model closes the dialog (or the window is closed,
+        /// which counts as Cancel), calls callback with the result and value.
+        /// </summary>
+        void ShowDialog<TView, TViewModel, TValue>(Action<TViewModel> init, Action<DialogResult<TValue>> callback,
+            Window owner = null) where TView : Control, new() where TViewModel : class;
+    }
+}

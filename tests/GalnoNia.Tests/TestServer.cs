@@ -1,0 +1,81 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Avalonia;
+using Avalonia.Headless;
+using GalnoNia.Tests;
+
+[assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(TestServer))]
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GalnoNia.Tests;
+
+/// <summary>
+/// Runs the server stand-in on a free loopback port over a copy of its data, points the program at
+/// it and at a temporary settings folder before any of its code reads them, and starts the program's
+/// own App headless.
+/// </summary>
+public static class TestServer
+{
+    public static string Root { get; private set; }
+    public static string Data { get; private set; }
+    public static string Url { get; private set; }
+    private static Process _server;
+
+    [ModuleInitializer]
+    internal static void Start()
+    {
+        Root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(Root, "GalnoNia.sln")))
+            Root = Path.GetDirectoryName(Root);
+        var temp = Directory.CreateTempSubdirectory("galnonia-tests").FullName;
+        Data = Path.Combine(temp, "ServerData");
+        CopyFolder(Path.Combine(Root, "stubs/ApiServer/Data"), Data);
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Url = $"http://127.0.0.1:{port}";
+
+        Environment.SetEnvironmentVariable("GALNONIA_API_URL", Url + "/api");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(temp, "config"));
+        Directory.CreateDirectory(Path.Combine(temp, "config"));
+        // App.Initialize makes the Linux install folder the current directory.
+        Directory.CreateDirectory("/usr/share/softhub");
+
+        var dll = Directory.GetFiles(Path.Combine(Root, "stubs/ApiServer/bin"), "ApiServer.dll", SearchOption.AllDirectories)
+            .OrderByDescending(File.GetLastWriteTimeUtc).First();
+        var start = new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Url}") { RedirectStandardOutput = true };
+        start.Environment["GALNONIA_SERVER_DATA"] = Data;
+        _server = Process.Start(start);
+        _server.OutputDataReceived += (_, e) => Output.Add(e.Data);
+        _server.BeginOutputReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => _server.Kill(true);
+
+        using var http = new HttpClient();
+        for (var i = 0; i < 200; i++)
+        {
+            try { if (http.GetAsync(Url + "/api/helpers/checkInternetConnection").Result.IsSuccessStatusCode) return; }
+            catch (Exception) { Thread.Sleep(100); }
+        }
+        throw new InvalidOperationException("The server stand-in did not start");
+    }
+
+    /// <summary>What the server printed (e-mail codes, usage logs).</summary>
+    public static List<string> Output { get; } = new();
+
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>()
+        .UseSkia()
+        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+
+    private static void CopyFolder(string from, string to)
+    {
+        foreach (var dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+            Directory.CreateDirectory(dir.Replace(from, to));
+        Directory.CreateDirectory(to);
+        foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            File.Copy(file, file.Replace(from, to), true);
+    }
+}
