@@ -20,7 +20,7 @@ public class LinuxManagementService : IManagementService
     private SecureString? _securedId;
 
     [Injection]
-    private ILoggingService LoggingService { get; set; }
+    protected ILoggingService LoggingService { get; set; }
 
     public string GetIdentifier()
     {
@@ -34,24 +34,26 @@ public class LinuxManagementService : IManagementService
 
     public async Task InitTaskAsync()
     {
-        await Task.Run(() =>
+        var id = string.Empty;
+
+        try
         {
-            var id = string.Empty;
+            id = await ReadMachineIdTaskAsync();
+        }
+        catch (Exception e)
+        {
+            LoggingService?.Error("Error while reading the machine id:", e);
+        }
 
-            try
-            {
-                // Older systems keep the id only in the dbus folder.
-                var path = File.Exists("/etc/machine-id") ? "/etc/machine-id" : "/var/lib/dbus/machine-id";
-                id = File.ReadAllText(path).Trim();
-            }
-            catch (Exception e)
-            {
-                LoggingService?.Error("Error while reading machine id on linux:", e);
-            }
+        // As on Windows, a failed read still gives an identifier: the hash of an empty string.
+        var data = SHA1.HashData(Encoding.UTF8.GetBytes(id));
+        _securedId = new NetworkCredential("", string.Join("", data.Select(b => b.ToString("x2")))).SecurePassword;
+    }
 
-            // As on Windows, a failed read still gives an identifier: the hash of an empty string.
-            var data = SHA1.HashData(Encoding.UTF8.GetBytes(id));
-            _securedId = new NetworkCredential("", string.Join("", data.Select(b => b.ToString("x2")))).SecurePassword;
-        });
+    protected virtual async Task<string> ReadMachineIdTaskAsync()
+    {
+        // Older systems keep the id only in the dbus folder.
+        var path = File.Exists("/etc/machine-id") ? "/etc/machine-id" : "/var/lib/dbus/machine-id";
+        return (await File.ReadAllTextAsync(path)).Trim();
     }
 }

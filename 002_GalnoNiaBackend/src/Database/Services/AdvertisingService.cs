@@ -1,6 +1,3 @@
-using System.Collections.Specialized;
-using System.Net;
-using Avalonia.Media.Imaging;
 using Hypocrite.Core.Container;
 using Hypocrite.Core.Interfaces;
 using Hypocrite.Core.Logging.Interfaces;
@@ -9,9 +6,7 @@ using GalnoNia.Backend.Database.InternalServices.Interfaces;
 using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.Database.Services.Interfaces;
 using GalnoNia.Backend.DataHolders;
-using GalnoNia.Backend.Extensions;
 using GalnoNia.Backend.Services.Interfaces;
-using GalnoNia.Backend.Services.Requests;
 using GalnoNia.Native.Utils;
 
 namespace GalnoNia.Backend.Database.Services
@@ -42,47 +37,31 @@ namespace GalnoNia.Backend.Database.Services
         [Injection]
         private ILoggingService LoggingService { get; set; }
 
-        private readonly SemaphoreSlim _readLock = new(1, 1);
-        private IList<Advertising> _advertising;
+        private readonly ServerList<Advertising> _advertising = new();
 
         #endregion
 
         #region Methods
 
-        public async Task<IList<Advertising>> ReadAdvertisingTaskAsync()
+        public Task<IList<Advertising>> ReadAdvertisingTaskAsync() => _advertising.GetTaskAsync(async () =>
         {
-            await _readLock.WaitAsync();
-            try
+            var ads = await ServerList.ReadAllTaskAsync<Advertising>(DatabaseService, DatabaseMethods.AdvertisingGetAll);
+            if (ads == null)
+                return null;
+
+            var translations = await AdditionalTranslationService.ReadAdditionalTranslationsTaskAsync();
+            foreach (var ad in ads)
             {
-                if (_advertising != null)
-                    return _advertising;
+                ad.DescriptionTag = translations.FirstOrDefault(x => x.Id == ad.DescriptionId)?.Tag;
+                ad.ButtonTextTag = translations.FirstOrDefault(x => x.Id == ad.ButtonTextId)?.Tag;
+                var current = ad;
+                ad.GoByLinkCommand = new DelegateCommand(() => OnGoByLink(current));
 
-                var request = await DatabaseService.GetRequestTaskAsync(
-                    new GetRequest(new NameValueCollection()), DatabaseMethods.AdvertisingGetAll);
-                if (!request.IsExecutedNormally || request.StatusCode != HttpStatusCode.OK)
-                    return new List<Advertising>();
-
-                var ads = request.GetResults<Advertising>();
-                var translations = await AdditionalTranslationService.ReadAdditionalTranslationsTaskAsync();
-
-                foreach (var ad in ads)
-                {
-                    ad.DescriptionTag = translations.FirstOrDefault(x => x.Id == ad.DescriptionId)?.Tag;
-                    ad.ButtonTextTag = translations.FirstOrDefault(x => x.Id == ad.ButtonTextId)?.Tag;
-                    var current = ad;
-                    ad.GoByLinkCommand = new DelegateCommand(() => OnGoByLink(current));
-
-                    SetImagesAsync(ad);
-                }
-
-                _advertising = ads;
-                return _advertising;
+                SetImagesAsync(ad);
             }
-            finally
-            {
-                _readLock.Release();
-            }
-        }
+
+            return ads;
+        });
 
         private async void OnGoByLink(Advertising ad)
         {
@@ -102,12 +81,8 @@ namespace GalnoNia.Backend.Database.Services
 
         private async void SetImagesAsync(Advertising ad)
         {
-            ProgressService.AddWaiter();
-            if (!string.IsNullOrWhiteSpace(ad.ImageLink))
-                ad.Image = (await WebService.ExecuteRequestTaskAsync(new BitmapRequest(ad.ImageLink), false)).Result as Bitmap;
-            if (!string.IsNullOrWhiteSpace(ad.LogoLink))
-                ad.Logo = (await WebService.ExecuteRequestTaskAsync(new BitmapRequest(ad.LogoLink), false)).Result as Bitmap;
-            ProgressService.RemoveWaiter();
+            ad.Image = await ServerList.LoadImageTaskAsync(WebService, ProgressService, ad.ImageLink);
+            ad.Logo = await ServerList.LoadImageTaskAsync(WebService, ProgressService, ad.LogoLink);
         }
 
         #endregion

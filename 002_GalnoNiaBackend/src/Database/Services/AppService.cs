@@ -1,5 +1,3 @@
-using System.Collections.Specialized;
-using System.Net;
 using System.Reflection;
 using Hypocrite.Core.Container;
 using Hypocrite.Core.Interfaces;
@@ -7,9 +5,7 @@ using GalnoNia.Backend.Database.InternalServices.Interfaces;
 using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.Database.Services.Interfaces;
 using GalnoNia.Backend.DataHolders;
-using GalnoNia.Backend.Extensions;
 using GalnoNia.Backend.Services.Interfaces;
-using GalnoNia.Backend.Services.Requests;
 using GalnoNia.Native.DataHolders;
 using GalnoNia.Native.Utils;
 
@@ -35,8 +31,7 @@ namespace GalnoNia.Backend.Database.Services
         [Injection]
         private IWebService WebService { get; set; }
 
-        private readonly SemaphoreSlim _readLock = new(1, 1);
-        private IList<Product> _apps;
+        private readonly ServerList<Product> _apps = new();
 
         #endregion
 
@@ -53,56 +48,29 @@ namespace GalnoNia.Backend.Database.Services
             return apps.FirstOrDefault(x => string.Equals(x.Name, ownName, StringComparison.OrdinalIgnoreCase));
         }
 
-        public async Task<IList<Product>> ReadAppsTaskAsync()
+        public Task<IList<Product>> ReadAppsTaskAsync() => _apps.GetTaskAsync(async () =>
         {
-            await _readLock.WaitAsync();
-            try
+            var apps = await ServerList.ReadAllTaskAsync<Product>(DatabaseService, DatabaseMethods.AppGetAll);
+            var supportedOs = await ServerList.ReadAllTaskAsync<SupportedAppOs>(DatabaseService, DatabaseMethods.SupportedAppOsGetAll);
+            if (apps == null || supportedOs == null)
+                return null;
+
+            var translations = await AdditionalTranslationService.ReadAdditionalTranslationsTaskAsync();
+            var platform = PlatformUtils.GetPlatformType();
+            foreach (var app in apps)
             {
-                if (_apps != null)
-                    return _apps;
-
-                var request = await DatabaseService.GetRequestTaskAsync(
-                    new GetRequest(new NameValueCollection()), DatabaseMethods.AppGetAll);
-                var reqOs = await DatabaseService.GetRequestTaskAsync(
-                    new GetRequest(new NameValueCollection()), DatabaseMethods.SupportedAppOsGetAll);
-                if (!request.IsExecutedNormally || request.StatusCode != HttpStatusCode.OK ||
-                    !reqOs.IsExecutedNormally || reqOs.StatusCode != HttpStatusCode.OK)
-                    return new List<Product>();
-
-                var apps = request.GetResults<Product>();
-                var supportedOs = reqOs.GetResults<SupportedAppOs>();
-                var translations = await AdditionalTranslationService.ReadAdditionalTranslationsTaskAsync();
-                var platform = PlatformUtils.GetPlatformType();
-
-                foreach (var app in apps)
-                {
-                    // OsId holds the PlatformType value.
-                    app.SupportedOs = supportedOs.Where(x => x.AppId == app.Id).Select(x => (PlatformType)x.OsId).ToList();
-                    app.IsSupportedOnThePlatform = app.SupportedOs.Contains(platform);
-                    app.SmallDescriptionTag = translations.FirstOrDefault(x => x.Id == app.SmallDescriptionId)?.Tag;
-
-                    SetImageAsync(app);
-                }
-
-                _apps = apps;
-                return _apps;
+                // OsId holds the PlatformType value.
+                app.SupportedOs = supportedOs.Where(x => x.AppId == app.Id).Select(x => (PlatformType)x.OsId).ToList();
+                app.IsSupportedOnThePlatform = app.SupportedOs.Contains(platform);
+                app.SmallDescriptionTag = translations.FirstOrDefault(x => x.Id == app.SmallDescriptionId)?.Tag;
+                SetImageAsync(app);
             }
-            finally
-            {
-                _readLock.Release();
-            }
-        }
+
+            return apps;
+        });
 
         private async void SetImageAsync(Product app)
-        {
-            if (string.IsNullOrWhiteSpace(app.ImageLink))
-                return;
-
-            ProgressService.AddWaiter();
-            var res = await WebService.ExecuteRequestTaskAsync(new BitmapRequest(app.ImageLink), false);
-            app.Image = res.Result as Avalonia.Media.Imaging.Bitmap;
-            ProgressService.RemoveWaiter();
-        }
+            => app.Image = await ServerList.LoadImageTaskAsync(WebService, ProgressService, app.ImageLink);
 
         #endregion
     }
