@@ -1,0 +1,81 @@
+using Avalonia.Headless.XUnit;
+using GalnoNia.Backend.Database.Models;
+using GalnoNia.Backend.Database.Services;
+using GalnoNia.Backend.Database.Services.Interfaces;
+using GalnoNia.Backend.Utils;
+using GalnoNia.Native.DataHolders;
+using Xunit;
+
+namespace GalnoNia.Tests.Backend;
+
+public class CatalogueTests
+{
+    [AvaloniaFact]
+    public async Task ProductsComeWithPlatformFlagAndDescriptionTag()
+    {
+        await Backend.ReadyAsync();
+
+        var products = await Backend.Resolve<IAppService>().ReadAppsTaskAsync();
+
+        var demo = products.Single(x => x.Name == "GalnoNiaDemo");
+        Assert.True(demo.IsSupportedOnThePlatform);
+        Assert.Equal(new[] { PlatformType.Linux, PlatformType.LinuxArm64 }, demo.SupportedOs);
+        Assert.Equal("Server.Product.Demo.Description", demo.SmallDescriptionTag);
+        Assert.Equal("Server.Product.Studio.Description", products.Single(x => x.Name == "GalnoNiaStudio").SmallDescriptionTag);
+    }
+
+    [AvaloniaFact]
+    public async Task ActivationIsOnlySkippedForProductsThatNeedNone()
+    {
+        await Backend.ReadyAsync();
+        var products = await Backend.Resolve<IAppService>().ReadAppsTaskAsync();
+        var licence = Backend.Resolve<IAppLicenseService>();
+        var studio = products.Single(x => x.Name == "GalnoNiaStudio");
+
+        Assert.False(await licence.TryActivateApp(studio, "AAAA-BBBB-CCCC"));
+        Assert.Equal(IsAppActivatedResult.NotActivated, await licence.IsAppActivated(studio, AppLicenseService.ACCESS_TYPE_NONE));
+        Assert.Equal(IsAppActivatedResult.NoNeedToActivate,
+            await licence.IsAppActivated(products.Single(x => x.Name == "GalnoNiaDemo"), AppLicenseService.ACCESS_TYPE_NONE));
+    }
+
+    /// <summary>
+    /// The server answers 500 while apps.json cannot be read (a dangling link); the catalogue is then
+    /// empty, not kept, and read again on the next call — here with the demo listed for Windows only.
+    /// </summary>
+    [AvaloniaFact]
+    public async Task AFailedCatalogueReadGivesAnEmptyListAndIsReadAgain()
+    {
+        await Backend.ReadyAsync();
+        var apps = Path.Combine(TestServer.Data, "apps.json");
+        var saved = apps + ".saved";
+        var appService = Backend.Resolve<AppService>(); // a fresh instance, joined as the container joins the singleton
+        File.Move(apps, saved);
+        try
+        {
+            File.CreateSymbolicLink(apps, Path.Combine(TestServer.Data, "missing.json"));
+            Assert.Empty(await appService.ReadAppsTaskAsync());
+
+            File.Delete(apps);
+            File.Copy(saved, apps);
+            using (Backend.ServeFile("supportedAppOs.json", """[{ "Id": 1, "AppId": 2, "OsId": 1 }]"""))
+            {
+                var demo = (await appService.ReadAppsTaskAsync()).Single(x => x.Name == "GalnoNiaDemo");
+                Assert.False(demo.IsSupportedOnThePlatform);
+            }
+        }
+        finally
+        {
+            File.Delete(apps);
+            File.Move(saved, apps);
+        }
+    }
+
+    [Fact]
+    public void QueryStringSkipsNullValuesAndEscapesTheRest()
+    {
+        var url = CommonHelper.GetUriWithQueryString("http://host/api/x",
+            new Dictionary<string, string> { ["a"] = null, ["b"] = "x y&z", ["c"] = null, ["d"] = "1" });
+
+        Assert.Equal("http://host/api/x?b=x%20y%26z&d=1", url);
+    }
+}

@@ -1,0 +1,42 @@
+using Avalonia.Headless.XUnit;
+using GalnoNia.Backend.Database.Models;
+using GalnoNia.Backend.DataHolders;
+using GalnoNia.Backend.Services;
+using GalnoNia.Backend.Services.Interfaces;
+using Xunit;
+
+namespace GalnoNia.Tests.Backend;
+
+public class SettingsTests
+{
+    [AvaloniaFact]
+    public async Task SavedSettingsAreReadBackFromTheFile()
+    {
+        await Backend.ReadyAsync();
+        var settings = Backend.Resolve<ISettingsService>();
+        var language = settings.GetAppLanguage();
+        var theme = settings.GetAppTheme();
+        var product = new Product { Id = 991, Name = "Saved", TitleName = "Saved app", ExecPath = "/saved", IsVisible = "t" };
+        using var entries = Backend.KeepProductEntries();
+        try
+        {
+            settings.SetAppLanguage(AppStaticData.AvailableLanguages.Single(x => x.Name == "ja"));
+            settings.SetAppTheme(Theme.Dark);
+            settings.AddProduct(product, "/opt/saved");
+            settings.SaveSettings();
+
+            var read = Backend.Resolve<SettingsService>(); // a fresh instance reading the same file
+            await read.InitTaskAsync();
+
+            Assert.Equal("ja", read.GetAppLanguage().Name);
+            Assert.Equal(Theme.Dark, read.GetAppTheme());
+            var entry = read.GetJsonProduct(product);
+            Assert.Equal(("Saved", "Saved app", "/saved", "/opt/saved"), (entry.Name, entry.TitleName, entry.ExecPath, entry.PathToFolder));
+        }
+        finally
+        {
+            settings.SetAppLanguage(language);
+            settings.SetAppTheme(theme);
+        }
+    }
+}
