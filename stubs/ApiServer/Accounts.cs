@@ -15,7 +15,8 @@ public class Accounts
     private readonly Dictionary<string, string> _codes = new(StringComparer.OrdinalIgnoreCase);
     private int _nextId = 1;
 
-    // GET login, shouldExist ("True"/"False"). Sends a 6-digit code to the console for that login.
+    // GET login, shouldExist ("True"/"False"). Sends a 6-digit code to the console for that login (the
+    // pending one, if any, until it is used).
     public IResult VerifyEmail(HttpRequest req)
     {
         var login = Q(req, "login");
@@ -27,8 +28,9 @@ public class Accounts
             if (exists && !shouldExist) return Reply(400, "LoginInUse");
             if (!exists && shouldExist) return Reply(400, "LoginNotFound");
 
-            var code = RandomNumberGenerator.GetInt32(0, 1_000_000).ToString("D6");
-            _codes[login] = code;
+            // The dialogs ask again on every OK, the one that sends the code too: a pending code stays valid.
+            if (!_codes.TryGetValue(login, out var code))
+                _codes[login] = code = RandomNumberGenerator.GetInt32(0, 1_000_000).ToString("D6");
             Console.WriteLine($"[mail] verification code for {login}: {code}");
             return Reply(200, "CodeSent");
         }
