@@ -1,0 +1,324 @@
+using System.Net;
+using Avalonia;
+using Avalonia.Headless.XUnit;
+using Avalonia.Media.Imaging;
+using Avalonia.Platform;
+using GalnoNia.Backend.Database.Models;
+using GalnoNia.Backend.Database.Services.Interfaces;
+using GalnoNia.Backend.Services.Interfaces;
+using GalnoNia.Backend.Utils;
+using GalnoNia.Extensions;
+using GalnoNia.ViewModels.DialogViewModels;
+using GalnoNia.ViewModels.SettingsViewModels;
+using GalnoNia.Views.SettingsViews;
+using Hypocrite.Localization;
+using Prism.Services.Dialogs;
+using Xunit;
+using static GalnoNia.Tests.Settings.Harness;
+
+namespace GalnoNia.Tests.Settings;
+
+/// <summary>The account jobs of the Settings tab, run through its page and dialogs against the server stand-in.</summary>
+public class AccountTests
+{
+    private const string NewPassword = "NewPassw0rd";
+
+    [AvaloniaFact]
+    public async Task LogInFromProfilePageShowsNoticesThenTheUser()
+    {
+        var user = await RegisterAsync();
+        await LogOutAsync();
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            var dialog = await OpenDialog(() => page.LogInCommand.Execute(null));
+            var login = ViewModelOf<LoginDialogViewModel>(dialog);
+
+            login.OKCommand.Execute(null);
+            Assert.True(login.IsEmptyLoginVisible);
+            Assert.True(login.IsEmptyPasswordVisible);
+
+            login.Login = user.Login;
+            login.Password = "Wr0ngPassword";
+            login.OKCommand.Execute(null);
+            await Until(() => login.IsInvalidCredVisible, "the invalid-credentials notice");
+
+            login.Password = Password;
+            login.OKCommand.Execute(null);
+            await Until(() => page.IsLoggedIn, "the page to show the user");
+            Assert.False(dialog.IsVisible);
+            Assert.Equal(user.Nickname, page.NickName);
+            Assert.Equal(user.Login, page.Login);
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task LoginSurvivesRestart()
+    {
+        var user = await RegisterAsync();
+        try
+        {
+            // A restart: no user in memory, no token on the client; start loads the saved credential.
+            Resolve<IWebService>().ResetToken();
+            Resolve<ISecurityService>().SetCurrentUser(null);
+            await Resolve<IUserService>().InitTaskAsync();
+
+            Assert.Equal(user.Login, Resolve<ISecurityService>().CurrentUser?.Login);
+        }
+        finally
+        {
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task LogOutAfterConfirmationReturnsPageToGuest()
+    {
+        var user = await RegisterAsync();
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            await Until(() => page.Login == user.Login, "the page to show the user");
+
+            var confirm = await OpenDialog<ConfirmDialogViewModel>(() => page.LogOutCommand.Execute(null));
+            confirm.YesCommand.Execute(null);
+
+            await Until(() => !page.IsLoggedIn, "the page to return to the guest");
+            Assert.Equal(LocalizationManager.GetValue("ProfileSettingsPage.Guest"), page.NickName);
+            Assert.Null(Resolve<ISecurityService>().CurrentUser);
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaTheory]
+    [InlineData("", "a@example.org", Password, Password, nameof(RegisterDialogViewModel.IsEmptyUserNameVisible))]
+    [InlineData("nick1234", "", Password, Password, nameof(RegisterDialogViewModel.IsEmptyLoginVisible))]
+    [InlineData("nick1234", "a@example.org", Password, "Passw0rdB", nameof(RegisterDialogViewModel.IsPasswordNotTheSameVisible))]
+    [InlineData("bad nick!", "a@example.org", Password, Password, nameof(RegisterDialogViewModel.IsUserNameExistsVisible))]
+    [InlineData("nick1234", "not-an-email", Password, Password, nameof(RegisterDialogViewModel.IsLoginExistsVisible))]
+    [InlineData("nick1234", "a@example.org", "weakpass1", "weakpass1", nameof(RegisterDialogViewModel.IsPasswordWeakVisible))]
+    public async Task RegisterFieldRuleShowsItsNotice(string nickname, string login, string password, string again, string notice)
+    {
+        await StartAsync();
+        var register = Resolve<RegisterDialogViewModel>();
+        register.UserName = nickname;
+        register.Login = login;
+        register.Password = password;
+        register.PasswordAgain = again;
+
+        register.OKCommand.Execute(null);
+
+        Assert.True((bool)typeof(RegisterDialogViewModel).GetProperty(notice)!.GetValue(register));
+        Assert.False(register.IsVerificationTextBoxVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task RegisterWithCodeRefusesWrongCodeThenLogsIn()
+    {
+        await StartAsync();
+        DialogResult<object> result = null;
+        var register = await OpenDialog<RegisterDialogViewModel>(() => Resolve<IDialogService>().ShowRegisterDialog(r => result = r));
+        try
+        {
+            register.UserName = NewNickname();
+            register.Login = NewLogin();
+            register.Password = register.PasswordAgain = Password;
+            register.OKCommand.Execute(null);
+            await Until(() => register.IsVerificationTextBoxVisible, "the code field");
+
+            var code = await LastCode(register.Login);
+            register.VerificationCode = code == "123456" ? "654321" : "123456";
+            register.OKCommand.Execute(null);
+            await Until(() => register.IsIncorrectCodeErrorVisible, "the wrong-code notice");
+
+            register.VerificationCode = code;
+            register.OKCommand.Execute(null);
+            await Until(() => result != null, "the dialog to close");
+
+            Assert.Equal(ButtonResult.OK, result.Result);
+            Assert.Equal(register.Login, Resolve<ISecurityService>().CurrentUser?.Login);
+        }
+        finally
+        {
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task RegisterWithTakenEmailShowsTheServersRefusal()
+    {
+        var taken = await RegisterAsync();
+        await LogOutAsync();
+        var register = Resolve<RegisterDialogViewModel>();
+        register.UserName = NewNickname();
+        register.Login = taken.Login;
+        register.Password = register.PasswordAgain = Password;
+
+        register.OKCommand.Execute(null);
+        await Until(() => !register.DisableAllButtons, "the server's reply");
+
+        Assert.True(register.IsLoginExistsVisible);
+        Assert.False(register.IsVerificationTextBoxVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task ForgotPasswordFromLoginDialogSetsANewPassword()
+    {
+        var user = await RegisterAsync();
+        await LogOutAsync();
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            var login = await OpenDialog<LoginDialogViewModel>(() => page.LogInCommand.Execute(null));
+            var dialog = await OpenDialog(() => login.ForgotPasswordCommand.Execute(null));
+            var reset = ViewModelOf<ResetPasswordDialogViewModel>(dialog);
+
+            reset.Login = user.Login;
+            reset.NewPassword = NewPassword;
+            reset.OKCommand.Execute(null);
+            await Until(() => reset.IsVerificationTextBoxVisible, "the code field");
+            reset.VerificationCode = await LastCode(user.Login);
+            reset.OKCommand.Execute(null);
+            await Until(() => !dialog.IsVisible, "the reset dialog to close");
+
+            var result = await Resolve<IUserService>().TryLogInUserTaskAsync(
+                new User { Login = user.Login, Password = CommonHelper.CreateMD5(NewPassword) });
+            Assert.Equal(HttpStatusCode.OK, result.StatusCode);
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ChangeEmailWithCode()
+    {
+        var user = await RegisterAsync();
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            await Until(() => page.Login == user.Login, "the page to show the user");
+            var dialog = await OpenDialog(() => page.EditLoginCommand.Execute(null));
+            var edit = ViewModelOf<EditEmailDialogViewModel>(dialog);
+
+            var newLogin = NewLogin();
+            edit.Login = newLogin;
+            edit.OKCommand.Execute(null);
+            await Until(() => edit.IsVerificationTextBoxVisible, "the code field");
+            edit.VerificationCode = await LastCode(newLogin);
+            edit.OKCommand.Execute(null);
+
+            await Until(() => page.Login == newLogin, "the page to show the new e-mail");
+            Assert.False(dialog.IsVisible);
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ChangeNicknameRefusesATakenOneThenShowsTheNewOne()
+    {
+        var other = await RegisterAsync();
+        await RegisterAsync();
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            var input = await OpenDialog<InputDialogViewModel>(() => page.EditNicknameCommand.Execute(null));
+            Assert.Equal(LocalizationManager.GetValue("RegisterDialog.UsernameRules"), input.HintText);
+
+            input.ResultText = other.Nickname;
+            input.OKCommand.Execute(null);
+            await Until(() => input.IsErrorVisible, "the taken-nickname notice");
+            Assert.Equal(LocalizationManager.GetValue("ProfileSettingsPage.NicknameExistsError"), input.ErrorText);
+
+            var nickname = NewNickname();
+            input.ResultText = nickname;
+            input.OKCommand.Execute(null);
+            await Until(() => page.NickName == nickname, "the page to show the new nickname");
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ChangePasswordNeedsTheOldOneThenTheNewOneLogsIn()
+    {
+        var user = await RegisterAsync();
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            var dialog = await OpenDialog(() => page.EditPasswordCommand.Execute(null));
+            var edit = ViewModelOf<EditPasswordDialogViewModel>(dialog);
+
+            edit.OldPassword = "Wr0ngPassword";
+            edit.NewPassword = NewPassword;
+            edit.OKCommand.Execute(null);
+            await Until(() => !edit.DisableAllButtons, "the server's reply");
+            Assert.True(edit.IsPasswordWeakVisible);
+            Assert.True(dialog.IsVisible);
+
+            edit.OldPassword = Password;
+            edit.OKCommand.Execute(null);
+            await Until(() => !dialog.IsVisible, "the dialog to close");
+
+            await LogOutAsync();
+            var result = await Resolve<IUserService>().TryLogInUserTaskAsync(
+                new User { Login = user.Login, Password = CommonHelper.CreateMD5(NewPassword) });
+            Assert.Equal(HttpStatusCode.OK, result.StatusCode);
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
+            await LogOutAsync();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task NewPictureIsStoredAndShown()
+    {
+        await RegisterAsync();
+        var path = Path.Combine(Path.GetTempPath(), $"picture-{Guid.NewGuid():N}.png");
+        using (var bitmap = new WriteableBitmap(new PixelSize(10, 7), new Vector(96, 96), PixelFormat.Bgra8888, AlphaFormat.Premul))
+            bitmap.Save(path);
+        var users = Resolve<IUserService>();
+        (Avalonia.Controls.Window Window, ProfileSettingsPageViewModel ViewModel) shown = default;
+        try
+        {
+            Assert.Equal(HttpStatusCode.OK, (await users.TrySetImageTaskAsync(path)).StatusCode);
+            Assert.Equal(File.ReadAllBytes(path), await users.TryGetImageTaskAsync());
+
+            shown = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+            await Until(() => shown.ViewModel.ProfileImage?.PixelSize == new PixelSize(10, 7), "the page to show the picture");
+        }
+        finally
+        {
+            shown.Window?.Close();
+            shown.ViewModel?.Dispose();
+            File.Delete(path);
+            await LogOutAsync();
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System.Diagnostics;
+using Avalonia;
+using Avalonia.Controls;
+using GalnoNia.Backend.Database.Models;
+using GalnoNia.Backend.Database.Services.Interfaces;
+using GalnoNia.Backend.Utils;
+using Prism.Ioc;
+using Xunit;
+
+namespace GalnoNia.Tests.Settings;
+
+/// <summary>
+/// The App's container, started as the loading window starts it, plus ways to watch dialogs open and
+/// to make throwaway accounts on the server stand-in.
+/// </summary>
+internal static class Harness
+{
+    private static Task _started;
+    private static IContainerProvider _startedContainer;
+
+    public static IContainerProvider Container => ((App)Application.Current!).Container;
+
+    public static T Resolve<T>() => Container.Resolve<T>();
+
+    /// <summary>
+    /// What the loading window runs at start (settings, security, connection, user, catalogues), once
+    /// per App: Avalonia.Headless makes a new App for each test unless told otherwise.
+    /// </summary>
+    public static Task StartAsync()
+    {
+        if (_startedContainer != Container)
+        {
+            _startedContainer = Container;
+            _started = RegistrationHelper.InitBackendServices(Container);
+        }
+        return _started;
+    }
+
+    /// <summary>Polls until the background work (async void handlers) gives the expected state.</summary>
+    public static async Task Until(Func<bool> condition, string what)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed > TimeSpan.FromSeconds(15))
+                Assert.Fail("Timed out waiting for " + what);
+            await Task.Delay(20);
+        }
+    }
+
+    /// <summary>Runs show and returns the dialog window it opens.</summary>
+    public static async Task<Window> OpenDialog(Action show)
+    {
+        Window opened = null;
+        using (Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => opened ??= w))
+        {
+            show();
+            await Until(() => opened != null, "a dialog window");
+        }
+        return opened;
+    }
+
+    /// <summary>Runs show and returns the view model of the dialog it opens, which must be a T.</summary>
+    public static async Task<T> OpenDialog<T>(Action show) => ViewModelOf<T>(await OpenDialog(show));
+
+    public static T ViewModelOf<T>(Window dialog) => Assert.IsType<T>(((Control)dialog.Content!).DataContext);
+
+    /// <summary>Shows a page view in its own window, so its view model gets OnViewReady/OnViewAttached.</summary>
+    public static (Window Window, T ViewModel) ShowPage<T>(Control view)
+    {
+        var window = new Window { Content = view, Width = 1000, Height = 700 };
+        window.Show();
+        return (window, Assert.IsType<T>(view.DataContext));
+    }
+
+    public static async Task<string> LastCode(string login)
+    {
+        using var http = new HttpClient();
+        return await http.GetStringAsync($"{TestServer.Url}/api/debug/lastCode?login={Uri.EscapeDataString(login)}");
+    }
+
+    public static string NewLogin() => $"u{Guid.NewGuid():N}@example.org";
+
+    public static string NewNickname() => "n" + Guid.NewGuid().ToString("N")[..12];
+
+    public const string Password = "Passw0rdA";
+
+    /// <summary>Registers a fresh account through the backend (which leaves it signed in).</summary>
+    public static async Task<User> RegisterAsync()
+    {
+        await StartAsync();
+        var users = Resolve<IUserService>();
+        var user = new User { Login = NewLogin(), Nickname = NewNickname(), Password = CommonHelper.CreateMD5(Password) };
+        Assert.Equal(System.Net.HttpStatusCode.OK, (await users.TryVerifyEmailTaskAsync(user.Login, false)).StatusCode);
+        var result = await users.TryRegisterUserTaskAsync(user, await LastCode(user.Login));
+        Assert.Equal(System.Net.HttpStatusCode.OK, result.StatusCode);
+        return user;
+    }
+
+    public static Task LogOutAsync() => Resolve<IUserService>().LogOutUserTaskAsync();
+}
