@@ -7,6 +7,9 @@ using Avalonia.Headless;
 using GalnoNia.Tests;
 
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(TestServer))]
+// One App for the whole run (the default makes a new App and dispatcher per test, while the program's
+// background work and static state outlive it).
+[assembly: Avalonia.Headless.AvaloniaTestIsolation(Avalonia.Headless.AvaloniaTestIsolationLevel.PerAssembly)]
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace GalnoNia.Tests;
