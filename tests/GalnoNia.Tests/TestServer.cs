@@ -55,7 +55,11 @@ public static class TestServer
         _server = Process.Start(start);
         _server.OutputDataReceived += (_, e) => Output.Add(e.Data);
         _server.BeginOutputReadLine();
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => _server.Kill(true);
+        AppDomain.CurrentDomain.ProcessExit += (_, _) =>
+        {
+            _server.Kill(true);
+            Directory.Delete(temp, true);
+        };
 
         using var http = new HttpClient();
         for (var i = 0; i < 200; i++)
