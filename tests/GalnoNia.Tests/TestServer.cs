@@ -4,6 +4,9 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Avalonia;
 using Avalonia.Headless;
+using Avalonia.Threading;
+using GalnoNia.Backend.Utils;
+using Prism.Ioc;
 using GalnoNia.Tests;
 
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(TestServer))]
@@ -84,5 +87,35 @@ public static class TestServer
         Directory.CreateDirectory(to);
         foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
             File.Copy(file, file.Replace(from, to), true);
+    }
+}
+
+/// <summary>
+/// The program's own App of this run (one for the whole run) and its container, with the backend
+/// started as the loading window starts it.
+/// </summary>
+public static class TestApp
+{
+    private static Task _started;
+
+    public static IContainerProvider Container => ((App)Application.Current).Container;
+
+    public static T Resolve<T>() => Container.Resolve<T>();
+
+    /// <summary>What the loading window runs at start (RegistrationHelper.InitBackendServices), once.</summary>
+    public static Task StartAsync() => _started ??= RegistrationHelper.InitBackendServices(Container);
+
+    /// <summary>Pumps the UI thread until the condition holds or the time is up.</summary>
+    public static async Task<bool> Until(Func<bool> condition, int seconds = 20)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds)
+                return false;
+            Dispatcher.UIThread.RunJobs();
+            await Task.Delay(20);
+        }
+        return true;
     }
 }

@@ -11,6 +11,7 @@ using Hypocrite.Localization;
 using Prism.Services.Dialogs;
 using Xunit;
 using static GalnoNia.Tests.Settings.Harness;
+using static GalnoNia.Tests.TestApp;
 
 namespace GalnoNia.Tests.Activation;
 

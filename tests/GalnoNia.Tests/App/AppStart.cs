@@ -1,10 +1,8 @@
-using System.Diagnostics;
 using System.Reflection;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Platform;
 using Avalonia.Platform.Storage;
-using Avalonia.Threading;
 using Hypocrite.Core.Interfaces.Presentation;
 using Hypocrite.Core.Interfaces;
 using Prism.Ioc;
@@ -14,6 +12,8 @@ using GalnoNia.ViewModels;
 using GalnoNia.Views;
 using Xunit;
 
+using static GalnoNia.Tests.TestApp;
+
 namespace GalnoNia.Tests.Start;
 
 /// <summary>
@@ -22,7 +22,6 @@ namespace GalnoNia.Tests.Start;
 /// </summary>
 public static class AppStart
 {
-    public static IContainerProvider Container => ((App)Application.Current).Container;
     private static (Application App, Window Window) _started;
 
     /// <summary>
@@ -57,20 +56,6 @@ public static class AppStart
         Assert.True(await Until(() => TopLevel.GetTopLevel(page = regions["HomeLowerRegion"].Views.OfType<T>().FirstOrDefault()) != null),
             "tab not shown");
         return page;
-    }
-
-    /// <summary>Pumps the UI thread until the condition holds or the time is up.</summary>
-    public static async Task<bool> Until(Func<bool> condition, int seconds = 20)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds)
-                return false;
-            Dispatcher.UIThread.RunJobs();
-            await Task.Delay(20);
-        }
-        return true;
     }
 
     /// <summary>The view model of the first view the action makes (a dialog it opens).</summary>

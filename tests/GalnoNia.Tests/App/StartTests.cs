@@ -15,14 +15,14 @@ public class StartTests
     public async Task StartShowsMainPageWithItsThreeRegionsFilled()
     {
         var window = await AppStart.MainWindowAsync();
-        var regions = AppStart.Container.Resolve<IRegionManager>().Regions;
+        var regions = TestApp.Container.Resolve<IRegionManager>().Regions;
 
-        Assert.True(await AppStart.Until(() =>
+        Assert.True(await TestApp.Until(() =>
             regions["HomeRegion"].Views.OfType<HomePageView>().Any()
             && regions["SettingsRegion"].Views.OfType<SettingsPageView>().Any()
             && regions["ActivationRegion"].Views.OfType<ActivationPageView>().Any()), "the regions did not fill");
         Assert.IsType<MainPageView>(window.Content);
-        var loading = (LoadingWindowView)AppStart.Container.Resolve<IPreviewWindow>();
+        var loading = (LoadingWindowView)TestApp.Container.Resolve<IPreviewWindow>();
         Assert.Equal(90, ((LoadingWindowViewModel)loading.DataContext).ProgressValue, 1);
     }
 }

@@ -4,7 +4,6 @@ using GalnoNia.Backend.Services.Interfaces;
 using GalnoNia.Backend.Services.Models;
 using GalnoNia.Backend.Utils;
 using Hypocrite.Core.Interfaces;
-using Prism.Ioc;
 
 namespace GalnoNia.Tests.Backend;
 
@@ -14,37 +13,19 @@ namespace GalnoNia.Tests.Backend;
 /// </summary>
 internal static class Backend
 {
-    private static IContainerProvider _readyFor;
-    private static Task _ready;
-
-    public static IContainerProvider Container => ((App)Avalonia.Application.Current).Container;
-
-    public static T Resolve<T>() => Container.Resolve<T>();
-
-    /// <summary>
-    /// Runs InitBackendServices once per App; later callers await the same run. Avalonia.Headless.XUnit
-    /// starts a new App for each test unless the assembly asks for AvaloniaTestIsolationLevel.PerAssembly.
-    /// </summary>
-    public static Task ReadyAsync()
-    {
-        if (_readyFor != Container)
-            (_readyFor, _ready) = (Container, RegistrationHelper.InitBackendServices(Container));
-        return _ready;
-    }
-
     public static string NewFolder() => Directory.CreateTempSubdirectory("galnonia-backend").FullName;
 
     /// <summary>Downloads as the program does: a new DownloadService, then the progress waiter it leaves is removed.</summary>
     public static async Task DownloadAsync(Product product, bool isUpdate, bool checkRealFiles, string dir, string outDir)
     {
-        await Resolve<DownloadService>().DownloadApp(product, isUpdate, checkRealFiles, dir, outDir, null, CancellationToken.None);
-        Resolve<IWindowProgressService>().RemoveWaiter();
+        await TestApp.Resolve<DownloadService>().DownloadApp(product, isUpdate, checkRealFiles, dir, outDir, null, CancellationToken.None);
+        TestApp.Resolve<IWindowProgressService>().RemoveWaiter();
     }
 
     /// <summary>Keeps the settings' product entries; dispose puts them back and saves.</summary>
     public static IDisposable KeepProductEntries()
     {
-        var settings = Resolve<ISettingsService>();
+        var settings = TestApp.Resolve<ISettingsService>();
         var kept = settings.GetJsonProducts().ToList();
         return new Restore(() =>
         {

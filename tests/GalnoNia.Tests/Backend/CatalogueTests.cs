@@ -13,9 +13,9 @@ public class CatalogueTests
     [AvaloniaFact]
     public async Task ProductsComeWithPlatformFlagAndDescriptionTag()
     {
-        await Backend.ReadyAsync();
+        await TestApp.StartAsync();
 
-        var products = await Backend.Resolve<IAppService>().ReadAppsTaskAsync();
+        var products = await TestApp.Resolve<IAppService>().ReadAppsTaskAsync();
 
         var demo = products.Single(x => x.Name == "GalnoNiaDemo");
         Assert.True(demo.IsSupportedOnThePlatform);
@@ -27,9 +27,9 @@ public class CatalogueTests
     [AvaloniaFact]
     public async Task ActivationIsOnlySkippedForProductsThatNeedNone()
     {
-        await Backend.ReadyAsync();
-        var products = await Backend.Resolve<IAppService>().ReadAppsTaskAsync();
-        var licence = Backend.Resolve<IAppLicenseService>();
+        await TestApp.StartAsync();
+        var products = await TestApp.Resolve<IAppService>().ReadAppsTaskAsync();
+        var licence = TestApp.Resolve<IAppLicenseService>();
         var studio = products.Single(x => x.Name == "GalnoNiaStudio");
 
         Assert.False(await licence.TryActivateApp(studio, "AAAA-BBBB-CCCC"));
@@ -45,10 +45,10 @@ public class CatalogueTests
     [AvaloniaFact]
     public async Task AFailedCatalogueReadGivesAnEmptyListAndIsReadAgain()
     {
-        await Backend.ReadyAsync();
+        await TestApp.StartAsync();
         var apps = Path.Combine(TestServer.Data, "apps.json");
         var saved = apps + ".saved";
-        var appService = Backend.Resolve<AppService>(); // a fresh instance, joined as the container joins the singleton
+        var appService = TestApp.Resolve<AppService>(); // a fresh instance, joined as the container joins the singleton
         File.Move(apps, saved);
         try
         {

@@ -34,11 +34,11 @@ public class DownloadTests
     [AvaloniaFact]
     public async Task InstalledProductHoldsServedFilesAndUpdatesWhenANewerOneIsServed()
     {
-        await Backend.ReadyAsync();
-        var demo = (await Backend.Resolve<IAppService>().ReadAppsTaskAsync()).Single(x => x.Name == "GalnoNiaDemo");
+        await TestApp.StartAsync();
+        var demo = (await TestApp.Resolve<IAppService>().ReadAppsTaskAsync()).Single(x => x.Name == "GalnoNiaDemo");
         var folder = Backend.NewFolder();
         var dir = $"{folder}/{demo.Name}";
-        var download = Backend.Resolve<DownloadService>();
+        var download = TestApp.Resolve<DownloadService>();
         using var entries = Backend.KeepProductEntries();
         try
         {
@@ -48,7 +48,7 @@ public class DownloadTests
             AssertHoldsServedFiles(Served("demo", "v1"), dir, HashFile(dir));
             Assert.Equal("1.0.0", HashFile(dir).Version);
             Assert.False(File.Exists($"{dir}/tmp_computed_hash.json"));
-            Assert.Equal(dir, Backend.Resolve<ISettingsService>().GetJsonProduct(demo).PathToFolder);
+            Assert.Equal(dir, TestApp.Resolve<ISettingsService>().GetJsonProduct(demo).PathToFolder);
             Assert.False(await download.IsUpdateAvailable(demo, dir));
 
             using (Backend.ServeFile("Products/demo/current.txt", "v2"))
@@ -78,7 +78,7 @@ public class DownloadTests
     [AvaloniaFact]
     public async Task FilesNamedOutsideTheInstallFolderAreSkipped()
     {
-        await Backend.ReadyAsync();
+        await TestApp.StartAsync();
         var product = new Product { Id = 990, Name = "Outside", DownloadLink = TestServer.Url + "/api/advertising/getAll?p=" };
         var folder = Backend.NewFolder();
         var dir = $"{folder}/install";

@@ -17,18 +17,18 @@ public class SelfUpdateTests
     [AvaloniaFact]
     public async Task NewerOwnBuildIsOfferedAndDownloadedIntoTheUpdateFolder()
     {
-        await Backend.ReadyAsync();
+        await TestApp.StartAsync();
         // GetSoftHubProduct names the entry assembly's product: the program's when it runs, not testhost.
         var testHost = Assembly.GetEntryAssembly();
         Assembly.SetEntryAssembly(typeof(App).Assembly);
-        var own = await Backend.Resolve<IAppService>().GetSoftHubProduct();
+        var own = await TestApp.Resolve<IAppService>().GetSoftHubProduct();
         Assembly.SetEntryAssembly(testHost);
         Assert.Equal("GalnoNia", own?.Name);
         var build = Path.Combine(TestServer.Data, "Products/galnonia/v9");
         var served = Path.Combine(build, CommonHelper.GetPlatformFolderName());
         var install = Backend.NewFolder();
         var update = install + "/temp_softhub_update";
-        var download = Backend.Resolve<DownloadService>();
+        var download = TestApp.Resolve<DownloadService>();
         using var entries = Backend.KeepProductEntries();
         try
         {

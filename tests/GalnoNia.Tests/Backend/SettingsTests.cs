@@ -12,8 +12,8 @@ public class SettingsTests
     [AvaloniaFact]
     public async Task SavedSettingsAreReadBackFromTheFile()
     {
-        await Backend.ReadyAsync();
-        var settings = Backend.Resolve<ISettingsService>();
+        await TestApp.StartAsync();
+        var settings = TestApp.Resolve<ISettingsService>();
         var language = settings.GetAppLanguage();
         var theme = settings.GetAppTheme();
         var product = new Product { Id = 991, Name = "Saved", TitleName = "Saved app", ExecPath = "/saved", IsVisible = "t" };
@@ -25,7 +25,7 @@ public class SettingsTests
             settings.AddProduct(product, "/opt/saved");
             settings.SaveSettings();
 
-            var read = Backend.Resolve<SettingsService>(); // a fresh instance reading the same file
+            var read = TestApp.Resolve<SettingsService>(); // a fresh instance reading the same file
             await read.InitTaskAsync();
 
             Assert.Equal("ja", read.GetAppLanguage().Name);

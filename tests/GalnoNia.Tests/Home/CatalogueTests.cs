@@ -23,7 +23,7 @@ public class CatalogueTests
         var docs = (DocsPageViewModel)(await AppStart.HomeTabAsync<DocsPageView>(1)).DataContext;
         try
         {
-            Assert.True(await AppStart.Until(() => docs.Docs.Count == 3 && docs.Docs.All(d => d.ProgLang?.Image != null)), "no docs");
+            Assert.True(await TestApp.Until(() => docs.Docs.Count == 3 && docs.Docs.All(d => d.ProgLang?.Image != null)), "no docs");
             Assert.All(docs.Docs, d => Assert.True(d.ProgLang.Name != null && d.App?.TitleName != null));
             Assert.Equal(docs.Docs[0].DocsLink, await OpenedLinkAsync(() => docs.GoByLinkCommand.Execute(docs.Docs[0])));
         }
@@ -36,7 +36,7 @@ public class CatalogueTests
         var addOns = (AdditionsPageViewModel)(await AppStart.HomeTabAsync<AdditionsPageView>(2)).DataContext;
         try
         {
-            Assert.True(await AppStart.Until(() => addOns.Additions.Count == 2 && addOns.Additions.All(a => a.Image != null)), "no add-ons");
+            Assert.True(await TestApp.Until(() => addOns.Additions.Count == 2 && addOns.Additions.All(a => a.Image != null)), "no add-ons");
             Assert.Equal(addOns.Additions[1].DownloadLink, await OpenedLinkAsync(() => addOns.GoByLinkCommand.Execute(addOns.Additions[1])));
         }
         finally { await AppStart.HomeTabAsync<ProductsPageView>(0); }
@@ -46,30 +46,30 @@ public class CatalogueTests
     public async Task CarouselShowsAdvertsMovesAndItsButtonOpensTheLinkAndWritesTheLog()
     {
         await AppStart.MainWindowAsync();
-        var region = AppStart.Container.Resolve<IRegionManager>().Regions["HomeUpperRegion"];
+        var region = TestApp.Container.Resolve<IRegionManager>().Regions["HomeUpperRegion"];
         CarouselPageView view = null;
-        Assert.True(await AppStart.Until(() => (view = region.Views.OfType<CarouselPageView>().FirstOrDefault()) != null), "no carousel");
+        Assert.True(await TestApp.Until(() => (view = region.Views.OfType<CarouselPageView>().FirstOrDefault()) != null), "no carousel");
         var carousel = (CarouselPageViewModel)view.DataContext;
         var slides = view.GetVisualDescendants().OfType<Carousel>().Single();
 
-        Assert.True(await AppStart.Until(() => carousel.Advertising.Count == 3 && carousel.Advertising.All(a => a.Image != null && a.Logo != null)), "no adverts");
+        Assert.True(await TestApp.Until(() => carousel.Advertising.Count == 3 && carousel.Advertising.All(a => a.Image != null && a.Logo != null)), "no adverts");
         Assert.All(carousel.Advertising, a => Assert.NotEqual(a.DescriptionTag, LocalizationManager.GetValue(a.DescriptionTag) ?? a.DescriptionTag));
         Assert.All(carousel.Advertising, a => Assert.NotEqual(a.ButtonTextTag, LocalizationManager.GetValue(a.ButtonTextTag) ?? a.ButtonTextTag));
         // Moves wrap around; the view also moves right by itself every 7 seconds.
-        Assert.True(await AppStart.Until(() => !carousel.AreMoveButtonsDisabled && slides.SelectedIndex >= 0, 10), "no slide shown");
+        Assert.True(await TestApp.Until(() => !carousel.AreMoveButtonsDisabled && slides.SelectedIndex >= 0, 10), "no slide shown");
         var shown = slides.SelectedIndex;
         carousel.MoveLeftCommand.Execute(null);
         Assert.True(carousel.AreMoveButtonsDisabled);
         Assert.Equal((shown + 2) % 3, slides.SelectedIndex);
-        Assert.True(await AppStart.Until(() => !carousel.AreMoveButtonsDisabled, 5), "the move did not end");
+        Assert.True(await TestApp.Until(() => !carousel.AreMoveButtonsDisabled, 5), "the move did not end");
         carousel.MoveRightCommand.Execute(null);
         Assert.Equal(shown, slides.SelectedIndex);
-        Assert.True(await AppStart.Until(() => !carousel.AreMoveButtonsDisabled, 5), "the move did not end");
+        Assert.True(await TestApp.Until(() => !carousel.AreMoveButtonsDisabled, 5), "the move did not end");
 
         var ad = carousel.Advertising[1];
         Assert.Equal(ad.ButtonLink, await OpenedLinkAsync(() => ad.GoByLinkCommand.Execute(null)));
         using var http = new HttpClient();
-        Assert.True(await AppStart.Until(() => http.GetStringAsync(TestServer.Url + "/api/log/getAll").Result
+        Assert.True(await TestApp.Until(() => http.GetStringAsync(TestServer.Url + "/api/log/getAll").Result
             .Contains($"\"advertisingId\":\"{ad.Id}\""), 5), "no advert log");
     }
 
@@ -85,7 +85,7 @@ public class CatalogueTests
         try
         {
             click();
-            Assert.True(await AppStart.Until(() => File.Exists(record) && File.ReadAllText(record).EndsWith('\n'), 5), "no link opened");
+            Assert.True(await TestApp.Until(() => File.Exists(record) && File.ReadAllText(record).EndsWith('\n'), 5), "no link opened");
             return File.ReadAllText(record).Trim();
         }
         finally

@@ -30,7 +30,7 @@ public class ProductsTests : IDisposable
     private ProductsPageView _view;
     private ProductsPageViewModel Vm => (ProductsPageViewModel)_view.DataContext;
     private Product Demo => Vm.Products.Single(p => p.Name == "GalnoNiaDemo");
-    private static ISettingsService Settings => AppStart.Container.Resolve<ISettingsService>();
+    private static ISettingsService Settings => TestApp.Container.Resolve<ISettingsService>();
 
     [AvaloniaFact]
     public async Task ListShowsVisibleProductsWithButtonsByActivationAndPlatform()
@@ -53,7 +53,7 @@ public class ProductsTests : IDisposable
         await OpenPageAsync();
         Picker.Next = null; // the user closes the folder picker: nothing happens
         Vm.InstallAppCommand.Execute(Demo);
-        Assert.True(await AppStart.Until(() => !Demo.IsDownloading && !Demo.DisableButtons), "buttons stay disabled");
+        Assert.True(await TestApp.Until(() => !Demo.IsDownloading && !Demo.DisableButtons), "buttons stay disabled");
         Assert.False(Demo.IsProductInstalled);
 
         var progress = new List<int>();
@@ -89,7 +89,7 @@ public class ProductsTests : IDisposable
         {
             AppStart.Opened<ConfirmDialogViewModel>(() => Vm.CancelDownloadCommand.Execute(Demo)).YesCommand.Execute(null);
 
-            Assert.True(await AppStart.Until(() => !Demo.IsDownloading), "the install did not end");
+            Assert.True(await TestApp.Until(() => !Demo.IsDownloading), "the install did not end");
             Assert.False(Directory.Exists(folder));
             Assert.False(Demo.IsProductInstalled);
             Assert.True(string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder));
@@ -105,12 +105,12 @@ public class ProductsTests : IDisposable
         try
         {
             Vm.StartAppCommand.Execute(Demo);
-            Assert.True(await AppStart.Until(() => Demo.IsRunning && Ours(folder).Length > 0, 10), "the demo did not run");
+            Assert.True(await TestApp.Until(() => Demo.IsRunning && Ours(folder).Length > 0, 10), "the demo did not run");
             Assert.True(Button(Demo, Vm.StopAppCommand) is { IsVisible: true, IsEnabled: true });
             Assert.False(Button(Demo, Vm.StartAppCommand).IsVisible);
 
             Vm.StopAppCommand.Execute(Demo);
-            Assert.True(await AppStart.Until(() => !Demo.IsRunning && Ours(folder).Length == 0, 10), "the demo did not stop");
+            Assert.True(await TestApp.Until(() => !Demo.IsRunning && Ours(folder).Length == 0, 10), "the demo did not stop");
             Assert.True(Button(Demo, Vm.StartAppCommand).IsVisible);
         }
         finally
@@ -132,13 +132,13 @@ public class ProductsTests : IDisposable
             var readme = File.GetLastWriteTimeUtc(Path.Combine(folder, "readme.txt"));
             File.WriteAllText(current, "v2");
             // The list reloads when the connection comes back (or at the next start).
-            AppStart.Container.Resolve<IEventAggregator>().GetEvent<InternetConnectionChangedEvent>().Publish(true);
-            Assert.True(await AppStart.Until(() => Demo.IsUpdateAvailable), "no update offered");
+            TestApp.Container.Resolve<IEventAggregator>().GetEvent<InternetConnectionChangedEvent>().Publish(true);
+            Assert.True(await TestApp.Until(() => Demo.IsUpdateAvailable), "no update offered");
             Assert.True(Button(Demo, Vm.UpdateAppCommand) is { IsVisible: true, IsEnabled: true });
             Assert.False(Button(Demo, Vm.StartAppCommand).IsVisible);
 
             Vm.UpdateAppCommand.Execute(Demo);
-            Assert.True(await AppStart.Until(() => !Demo.IsDownloading && !Demo.IsUpdateAvailable, 30), "the update did not end");
+            Assert.True(await TestApp.Until(() => !Demo.IsDownloading && !Demo.IsUpdateAvailable, 30), "the update did not end");
             Assert.Equal("2.0.0", ReadSetting(folder, "version"));
             Assert.True(File.Exists(Path.Combine(folder, "data/whats-new.txt")));
             Assert.Equal(readme, File.GetLastWriteTimeUtc(Path.Combine(folder, "readme.txt")));
@@ -159,11 +159,11 @@ public class ProductsTests : IDisposable
         try
         {
             AppStart.Opened<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo)).NoCommand.Execute(null);
-            await AppStart.Until(() => false, 1);
+            await TestApp.Until(() => false, 1);
             Assert.True(Directory.Exists(folder) && Demo.IsProductInstalled);
 
             AppStart.Opened<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo)).YesCommand.Execute(null);
-            Assert.True(await AppStart.Until(() => !Demo.IsProductInstalled), "still installed");
+            Assert.True(await TestApp.Until(() => !Demo.IsProductInstalled), "still installed");
             Assert.False(Directory.Exists(folder));
             Assert.True(string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder));
             Assert.DoesNotContain(folder, File.ReadAllText(SettingsFile));
@@ -190,7 +190,7 @@ public class ProductsTests : IDisposable
 
             Picker.Next = Path.Combine(folder, "galnonia-demo");
             Vm.SelectInstalledAppCommand.Execute(Demo);
-            Assert.True(await AppStart.Until(() => Demo.IsProductInstalled), "not linked");
+            Assert.True(await TestApp.Until(() => Demo.IsProductInstalled), "not linked");
             Assert.Equal(folder, Settings.GetJsonProduct(Demo).PathToFolder);
         }
         finally
@@ -214,7 +214,7 @@ public class ProductsTests : IDisposable
     private async Task OpenPageAsync()
     {
         _view = await AppStart.HomeTabAsync<ProductsPageView>(0);
-        Assert.True(await AppStart.Until(() => Vm.Products.Count > 0), "no products");
+        Assert.True(await TestApp.Until(() => Vm.Products.Count > 0), "no products");
     }
 
     /// <summary>The product's button bound to the command, as laid out in the list.</summary>
@@ -232,7 +232,7 @@ public class ProductsTests : IDisposable
         Vm.InstallAppCommand.Execute(Demo);
         var folder = Path.Combine(Picker.Next, Demo.Name);
         Picker.Next = null;
-        Assert.True(await AppStart.Until(() => !Demo.IsDownloading && Demo.IsProductInstalled, 30), "not installed");
+        Assert.True(await TestApp.Until(() => !Demo.IsDownloading && Demo.IsProductInstalled, 30), "not installed");
         return folder;
     }
 
@@ -242,7 +242,7 @@ public class ProductsTests : IDisposable
         if (!string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder))
         {
             AppStart.Opened<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo))?.YesCommand.Execute(null);
-            await AppStart.Until(() => !Demo.IsProductInstalled);
+            await TestApp.Until(() => !Demo.IsProductInstalled);
         }
     }
 

@@ -8,6 +8,7 @@ using GalnoNia.ViewModels.SettingsViewModels;
 using Hypocrite.Localization;
 using Xunit;
 using static GalnoNia.Tests.Settings.Harness;
+using static GalnoNia.Tests.TestApp;
 
 namespace GalnoNia.Tests.Settings;
 

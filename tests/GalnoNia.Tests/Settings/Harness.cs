@@ -1,10 +1,8 @@
-using System.Diagnostics;
 using Avalonia;
 using Avalonia.Controls;
 using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.Database.Services.Interfaces;
 using GalnoNia.Backend.Utils;
-using Prism.Ioc;
 using Xunit;
 
 namespace GalnoNia.Tests.Settings;
@@ -15,38 +13,9 @@ namespace GalnoNia.Tests.Settings;
 /// </summary>
 internal static class Harness
 {
-    private static Task _started;
-    private static IContainerProvider _startedContainer;
-
-    public static IContainerProvider Container => ((App)Application.Current!).Container;
-
-    public static T Resolve<T>() => Container.Resolve<T>();
-
-    /// <summary>
-    /// What the loading window runs at start (settings, security, connection, user, catalogues), once
-    /// per App: Avalonia.Headless makes a new App for each test unless told otherwise.
-    /// </summary>
-    public static Task StartAsync()
-    {
-        if (_startedContainer != Container)
-        {
-            _startedContainer = Container;
-            _started = RegistrationHelper.InitBackendServices(Container);
-        }
-        return _started;
-    }
-
-    /// <summary>Polls until the background work (async void handlers) gives the expected state.</summary>
+    /// <summary>Waits until the background work (async void handlers) gives the expected state.</summary>
     public static async Task Until(Func<bool> condition, string what)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (clock.Elapsed > TimeSpan.FromSeconds(15))
-                Assert.Fail("Timed out waiting for " + what);
-            await Task.Delay(20);
-        }
-    }
+        => Assert.True(await TestApp.Until(condition, 15), "Timed out waiting for " + what);
 
     /// <summary>Runs show and returns the dialog window it opens.</summary>
     public static async Task<Window> OpenDialog(Action show)
@@ -88,8 +57,8 @@ internal static class Harness
     /// <summary>Registers a fresh account through the backend (which leaves it signed in).</summary>
     public static async Task<User> RegisterAsync()
     {
-        await StartAsync();
-        var users = Resolve<IUserService>();
+        await TestApp.StartAsync();
+        var users = TestApp.Resolve<IUserService>();
         var user = new User { Login = NewLogin(), Nickname = NewNickname(), Password = CommonHelper.CreateMD5(Password) };
         Assert.Equal(System.Net.HttpStatusCode.OK, (await users.TryVerifyEmailTaskAsync(user.Login, false)).StatusCode);
         var result = await users.TryRegisterUserTaskAsync(user, await LastCode(user.Login));
@@ -97,5 +66,5 @@ internal static class Harness
         return user;
     }
 
-    public static Task LogOutAsync() => Resolve<IUserService>().LogOutUserTaskAsync();
+    public static Task LogOutAsync() => TestApp.Resolve<IUserService>().LogOutUserTaskAsync();
 }
