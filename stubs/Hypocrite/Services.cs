@@ -94,6 +94,8 @@ namespace Hypocrite.Services
                         Dispatcher.UIThread.Post(window.Close);
                 };
                 window.AddHandler(InputElement.KeyDownEvent, (_, e) => dialogViewModel.RaiseKeyDown(e), RoutingStrategies.Tunnel);
+                // keys go to the focused element: move focus out of the owner so Escape/Enter reach the dialog
+                window.Activated += (_, _) => KeyboardNavigationHandler.GetNext(window, NavigationDirection.Next)?.Focus();
             }
 
             window.Closed += (_, _) =>

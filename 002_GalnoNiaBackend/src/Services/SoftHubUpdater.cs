@@ -153,6 +153,10 @@ public class SoftHubUpdater
                         }
                 }
 
+                // Downloaded files come without the execute bit, which "$0" needs.
+                File.SetUnixFileMode(updaterPath, File.GetUnixFileMode(updaterPath) |
+                    UnixFileMode.UserExecute | UnixFileMode.GroupExecute | UnixFileMode.OtherExecute);
+
                 var linuxUpdaterProcess = new ProcessStartInfo
                 {
                     FileName = "/bin/bash",

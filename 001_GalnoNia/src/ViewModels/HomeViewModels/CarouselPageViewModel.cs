@@ -76,6 +76,7 @@ public class CarouselPageViewModel : ViewModelBase, IRegionMemberLifetime, IDisp
         EventAggregator.GetEvent<InternetConnectionChangedEvent>().Subscribe(OnInternetConnectionChanged);
 
         // Created on every attach; Move relies on it existing, so Move must not run before attach.
+        _dispatcherTimer?.Stop();
         _dispatcherTimer = new DispatcherTimer();
         _dispatcherTimer.Tick += DispatcherTimer_Tick;
         _dispatcherTimer.Interval = new TimeSpan(0, 0, 7);
