@@ -131,7 +131,7 @@ namespace GalnoNia
             
             switch(PlatformUtils.GetPlatformType ())
             {
-                // Preview variants use the same factory as their release platform.
+                // Each architecture uses the factory of its system.
                 case PlatformType.Windows:
                 case PlatformType.Windows32:
                     serviceFactory = new WinServiceFactory();

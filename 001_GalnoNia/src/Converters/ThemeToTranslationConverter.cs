@@ -16,7 +16,7 @@ namespace GalnoNia.Converters
                 return null;
 
             var name = value.ToString();
-            return LocalizationManager.GetValue($"AppSettingsPage.Theme{name}") ?? name;
+            return LocalizationManager.GetValue($"AppSettingsPage.Theme{name}");
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -5,19 +5,6 @@ using GalnoNia.Backend.Services;
 using GalnoNia.ViewModels.DialogViewModels;
 using GalnoNia.Views.DialogViews;
 
-namespace GalnoNia.ViewModels.DialogViewModels
-{
-    /// <summary>
-    /// The button sets of the message dialog.
-    /// </summary>
-    public enum DialogButtons
-    {
-        OK,
-        OKCancel,
-        YesNo
-    }
-}
-
 namespace GalnoNia.Extensions
 {
     /// <summary>

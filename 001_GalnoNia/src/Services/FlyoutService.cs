@@ -38,10 +38,10 @@ namespace GalnoNia.Services
             flyout.Items.Add(CreateItem("FlyoutMenu.RemoveLicense", removeCommand, product));
 
             var changeItem = new MenuItem { Header = LocalizationManager.GetValue("FlyoutMenu.ChangeAccessType") };
-            var accessTypes = await LicenseService.GetAccessType(product) ?? new List<AccessType>();
+            var accessTypes = await LicenseService.GetAccessType(product);
             foreach (var accessType in accessTypes)
             {
-                // The command takes the pair as (Product, AccessType)?.
+                // ActivationPageViewModel's command takes the pair as (Product, AccessType)?.
                 changeItem.Items.Add(new MenuItem
                 {
                     Header = accessType.Name,

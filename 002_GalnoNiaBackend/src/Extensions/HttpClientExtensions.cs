@@ -7,20 +7,20 @@ public static class HttpClientExtensions
     /// server gives the length. A non-success status throws.
     /// </summary>
     public static async Task DownloadAsync(this HttpClient client, string url, Stream destination,
-        Action<float> progress = null, CancellationToken cancellationToken = default)
+        Action<float> progress = null)
     {
-        using var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+        using var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
         response.EnsureSuccessStatusCode();
 
         var total = response.Content.Headers.ContentLength;
-        await using var source = await response.Content.ReadAsStreamAsync(cancellationToken);
+        await using var source = await response.Content.ReadAsStreamAsync();
 
         var buffer = new byte[81920];
         long done = 0;
         int read;
-        while ((read = await source.ReadAsync(buffer, cancellationToken)) > 0)
+        while ((read = await source.ReadAsync(buffer)) > 0)
         {
-            await destination.WriteAsync(buffer.AsMemory(0, read), cancellationToken);
+            await destination.WriteAsync(buffer.AsMemory(0, read));
             done += read;
             if (total > 0)
                 progress?.Invoke((float)done / total.Value);

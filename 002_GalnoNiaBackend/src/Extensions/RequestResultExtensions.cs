@@ -35,26 +35,12 @@ public static class RequestResultExtensions
         {
             return JArray.Parse(requestResult.Result as string ?? string.Empty)
                 .OfType<JObject>()
-                .Select(ParseItem<T>)
+                .Select(x => JsonHelper.Parse<T>(x))
                 .ToList();
         }
         catch (Exception)
         {
             return new List<T>();
-        }
-    }
-
-    private static T ParseItem<T>(JObject item)
-    {
-        try
-        {
-            return JsonHelper.Parse<T>(item);
-        }
-        catch (ArgumentException)
-        {
-            // JsonHelper.Parse fails on a key named as a read-only property (e.g. IsVisibleBool);
-            // the plain conversion skips such keys.
-            return item.ToObject<T>();
         }
     }
 }

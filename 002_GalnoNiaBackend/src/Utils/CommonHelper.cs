@@ -76,7 +76,7 @@ namespace GalnoNia.Backend.Utils
                 builder.Append(delimiter);
                 builder.Append(item.Key);
                 builder.Append('=');
-                builder.Append(Uri.EscapeDataString(item.Value));
+                builder.Append(item.Value);
 
                 firstParamAdded = true;
             }

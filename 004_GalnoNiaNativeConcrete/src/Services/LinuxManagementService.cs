@@ -52,8 +52,6 @@ public class LinuxManagementService : IManagementService
 
     protected virtual async Task<string> ReadMachineIdTaskAsync()
     {
-        // Older systems keep the id only in the dbus folder.
-        var path = File.Exists("/etc/machine-id") ? "/etc/machine-id" : "/var/lib/dbus/machine-id";
-        return (await File.ReadAllTextAsync(path)).Trim();
+        return (await File.ReadAllTextAsync("/etc/machine-id")).Trim();
     }
 }

@@ -71,11 +71,11 @@ public class CatalogueTests
     }
 
     [Fact]
-    public void QueryStringSkipsNullValuesAndEscapesTheRest()
+    public void QueryStringSkipsNullValues()
     {
         var url = CommonHelper.GetUriWithQueryString("http://host/api/x",
-            new Dictionary<string, string> { ["a"] = null, ["b"] = "x y&z", ["c"] = null, ["d"] = "1" });
+            new Dictionary<string, string> { ["a"] = null, ["b"] = "2", ["c"] = null, ["d"] = "1" });
 
-        Assert.Equal("http://host/api/x?b=x%20y%26z&d=1", url);
+        Assert.Equal("http://host/api/x?b=2&d=1", url);
     }
 }

@@ -171,8 +171,7 @@ public class ProductsPageModel : BindableObject, IDisposable
         var uri = files[0].Path;
 
         // Get exec path without slashes
-        // GetFirstPathPart matches parts[0] against the last segment, so the parts go last first.
-        var execPathSplitted = Enumerable.Reverse(product.ExecPath.Trim('/').Trim('\\').Split('/')).ToArray();
+        var execPathSplitted = product.ExecPath.Trim('/').Trim('\\').Split('/');
 
         // Get path without an extension
         var pathWithoutExtension = DirectoryService.GetPathWithoutFileExtension(uri.AbsolutePath);

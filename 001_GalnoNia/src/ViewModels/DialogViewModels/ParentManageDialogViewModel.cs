@@ -5,7 +5,6 @@ using Avalonia.Input;
 using Avalonia.VisualTree;
 using Hypocrite.Core.Container;
 using Hypocrite.Core.Extensions;
-using Hypocrite.Extensions;
 using Hypocrite.Core.Interfaces;
 using Hypocrite.Core.Mvvm.Attributes;
 using Hypocrite.Localization;
@@ -51,7 +50,14 @@ namespace GalnoNia.ViewModels.DialogViewModels
             AccessKey = tClass.ParentKey;
             var group = AvailableGroups.FirstOrDefault(x => x == tClass.CurrentAvailableGroup);
             // An unchanged group raises nothing, so the list is loaded here then.
-            if (SelectedGroup == group) await UpdateLicenseList(); else SelectedGroup = group;
+            if (SelectedGroup == group)
+            {
+                await UpdateLicenseList();
+            }
+            else
+            {
+                SelectedGroup = group;
+            }
             ProgressService.RemoveWaiter();
         }
 

@@ -1,6 +1,5 @@
 using Hypocrite.Core.Container;
 using Hypocrite.Core.Interfaces;
-using Hypocrite.Core.Logging.Interfaces;
 using Prism.Commands;
 using GalnoNia.Backend.Database.InternalServices.Interfaces;
 using GalnoNia.Backend.Database.Models;
@@ -34,9 +33,6 @@ namespace GalnoNia.Backend.Database.Services
         [Injection]
         private IWebService WebService { get; set; }
 
-        [Injection]
-        private ILoggingService LoggingService { get; set; }
-
         private readonly ServerList<Advertising> _advertising = new();
 
         #endregion
@@ -65,18 +61,8 @@ namespace GalnoNia.Backend.Database.Services
 
         private async void OnGoByLink(Advertising ad)
         {
-            if (string.IsNullOrWhiteSpace(ad.ButtonLink))
-                return;
-
-            try
-            {
-                PlatformUtils.OpenLink(ad.ButtonLink);
-                await SpyLogService.WriteAdvertisingOpenLogTaskAsync(ad);
-            }
-            catch (Exception e)
-            {
-                LoggingService.Error("Error while opening the advertising link " + ad.ButtonLink, e);
-            }
+            PlatformUtils.OpenLink(ad.ButtonLink);
+            await SpyLogService.WriteAdvertisingOpenLogTaskAsync(ad);
         }
 
         private async void SetImagesAsync(Advertising ad)

@@ -113,10 +113,7 @@ namespace GalnoNia.Backend.Database.Services
         /// </summary>
         public async Task<bool> TryActivateApp(Product app, string key)
         {
-            if (string.IsNullOrWhiteSpace(key))
-                return false;
-
-            var data = new NameValueCollection { { "appId", app.Id.ToString() }, { "key", key.Trim() } };
+            var data = new NameValueCollection { { "appId", app.Id.ToString() }, { "key", key } };
             var request = await DatabaseService.PostRequestTaskAsync(new PostRequest(data), DatabaseMethods.AppLicenseTryActivate);
             if (!IsAnswered(request))
                 return false;
@@ -141,11 +138,8 @@ namespace GalnoNia.Backend.Database.Services
 
         public async Task<bool> TryEnterParent(Product app, AccessType accessType, string key)
         {
-            if (string.IsNullOrWhiteSpace(key))
-                return false;
-
             var data = await GetLicenseDataAsync(app, accessType);
-            data.Add("accessKey", key.Trim());
+            data.Add("accessKey", key);
             var request = await DatabaseService.GetRequestTaskAsync(new GetRequest(data), DatabaseMethods.AppLicenseTryEnterParent);
 
             return IsTrue(request);
