@@ -53,7 +53,6 @@ namespace Hypocrite.Mvvm
             var catalog = new ModuleCatalog();
             ConfigureModuleCatalog(catalog);
             var modules = catalog.Modules
-                .Where(m => m.Mode == InitializationMode.WhenAvailable)
                 .Select(m => (IModule)_container.Resolve(m.Type))
                 .ToList();
             foreach (var module in modules)

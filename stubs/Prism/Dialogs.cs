@@ -5,14 +5,11 @@ namespace Prism.Services.Dialogs
 {
     public enum ButtonResult
     {
-        None = 0,
         OK,
         Cancel,
         Yes,
         No,
-        Abort,
-        Retry,
-        Ignore
+        Abort
     }
 
     public class DialogResult<T>

@@ -22,31 +22,15 @@ namespace Prism.Events
                 _subscribers.Remove(action);
         }
 
-        /// <summary>
-        /// Delivers to every subscriber present when publishing starts, on the publishing thread.
-        /// A throwing subscriber does not stop the others; the first exception is thrown afterwards.
-        /// </summary>
+        /// <summary>Delivers to every subscriber present when publishing starts, on the publishing thread.</summary>
         protected void Deliver(Action<Delegate> invoke)
         {
             Delegate[] snapshot;
             lock (_subscribers)
                 snapshot = _subscribers.ToArray();
 
-            Exception first = null;
             foreach (var subscriber in snapshot)
-            {
-                try
-                {
-                    invoke(subscriber);
-                }
-                catch (Exception e)
-                {
-                    first ??= e;
-                }
-            }
-
-            if (first != null)
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(first).Throw();
+                invoke(subscriber);
         }
     }
 

@@ -13,9 +13,7 @@ namespace Prism.Modularity
     public enum InitializationMode
     {
         /// <summary>Initialized at start.</summary>
-        WhenAvailable,
-        /// <summary>Not initialized at start.</summary>
-        OnDemand
+        WhenAvailable
     }
 
     public interface IModuleCatalog
