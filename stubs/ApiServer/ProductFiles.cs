@@ -10,7 +10,6 @@ namespace GalnoNia.ApiServer;
 public class ProductFiles(string root)
 {
     private const string HashFileName = "computed_hash.json";
-    private readonly Dictionary<string, (string Fingerprint, byte[] Json)> _hashCache = new();
 
     public IResult Serve(string product, string platform, string path)
     {
@@ -93,28 +92,15 @@ public class ProductFiles(string root)
 
     /// <summary>
     /// computed_hash.json: Version, TotalSize and ComputedHashes (relative path with '/' -> MD5 hex upper
-    /// case, as the client's CommonHelper.CreateMD5 writes it). Worked out once per folder and again when
-    /// its files change.
+    /// case, as the client's CommonHelper.CreateMD5 writes it), worked out from the files.
     /// </summary>
-    private byte[] HashJson(string platformDir, string version)
+    private static byte[] HashJson(string platformDir, string version)
     {
         var files = Directory.GetFiles(platformDir, "*", SearchOption.AllDirectories)
             .Select(f => (Full: f, Relative: Path.GetRelativePath(platformDir, f).Replace('\\', '/')))
             .Where(f => f.Relative != HashFileName)
             .OrderBy(f => f.Relative, StringComparer.Ordinal)
             .ToList();
-        var fingerprint = version + "|" + string.Join("|", files.Select(f =>
-        {
-            var info = new FileInfo(f.Full);
-            return $"{f.Relative}:{info.Length}:{info.LastWriteTimeUtc.Ticks}";
-        }));
-
-        lock (_hashCache)
-        {
-            if (_hashCache.TryGetValue(platformDir, out var cached) && cached.Fingerprint == fingerprint)
-                return cached.Json;
-        }
-
         var hashes = new ComputedHash
         {
             Version = version,
@@ -125,9 +111,7 @@ public class ProductFiles(string root)
                 return Convert.ToHexString(MD5.HashData(stream));
             }),
         };
-        var json = JsonSerializer.SerializeToUtf8Bytes(hashes, new JsonSerializerOptions { WriteIndented = true });
-        lock (_hashCache) _hashCache[platformDir] = (fingerprint, json);
-        return json;
+        return JsonSerializer.SerializeToUtf8Bytes(hashes, new JsonSerializerOptions { WriteIndented = true });
     }
 
     private static bool IsPlainName(string name) =>
