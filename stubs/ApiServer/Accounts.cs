@@ -7,8 +7,6 @@ namespace GalnoNia.ApiServer;
 
 public class Accounts
 {
-    private const long MaxImageBytes = 5 * 1024 * 1024;
-
     private readonly object _lock = new();
     private readonly List<Account> _users = new();
     private readonly Dictionary<string, Account> _tokens = new();
@@ -147,7 +145,6 @@ public class Accounts
 
         var file = (await req.ReadFormAsync()).Files["img"];
         if (file == null || file.Length == 0) return Results.Text("No file", statusCode: 400);
-        if (file.Length > MaxImageBytes) return Results.Text("Too big", statusCode: 413);
         if (file.ContentType?.StartsWith("image/") != true) return Results.Text("Cringe data", statusCode: 400);
 
         using var ms = new MemoryStream();
@@ -179,11 +176,6 @@ public class Accounts
             if (Caller(req, out var token) is not { } user) return Reply(401, "Unauthorized");
             return Reply(200, "Ok", user, token, req);
         }
-    }
-
-    public string LastCode(string login)
-    {
-        lock (_lock) return _codes.TryGetValue(login ?? "", out var code) ? code : null;
     }
 
     private string CheckCode(string login, string code)

@@ -14,7 +14,6 @@ var app = builder.Build();
 var dataFolder = DataFolder.Find();
 var products = new ProductFiles(Path.Combine(dataFolder, "Products"));
 var accounts = new Accounts();
-var usageLogs = new List<Dictionary<string, string>>();
 
 Console.WriteLine($"[server] data folder: {dataFolder}");
 products.PrintAll();
@@ -80,19 +79,14 @@ app.MapPut("/api/user/tryChangeUsername", accounts.TryChangeUsername);
 app.MapPut("/api/user/trySetImage", accounts.TrySetImage);
 app.MapGet("/api/user/tryGetImage", accounts.TryGetImage);
 app.MapGet("/api/user/getData", accounts.GetData);
-// Testing aid (not a DatabaseMethods path): the last code sent to a login.
-app.MapGet("/api/debug/lastCode", (string login) => accounts.LastCode(login) is { } code ? Results.Text(code) : Results.NotFound());
 
-// Usage logs: kept in memory and printed.
+// Usage logs: printed.
 app.MapPost("/api/log/update", (HttpRequest req) =>
 {
     var entry = req.Query.Where(q => q.Key != "default").ToDictionary(q => q.Key, q => q.Value.ToString());
-    lock (usageLogs) usageLogs.Add(entry);
     Console.WriteLine("[log] " + string.Join(", ", entry.Select(e => $"{e.Key}={e.Value}")));
     return Results.Text("Ok");
 });
-// Testing aid (not a DatabaseMethods path): every usage log kept so far.
-app.MapGet("/api/log/getAll", () => { lock (usageLogs) return Results.Json(usageLogs.ToList()); });
 
 // Licences: every method under /api/appLicense/ refuses, whatever it is sent.
 app.Map("/api/appLicense/{**method}", (string method, HttpRequest req) =>
@@ -116,6 +110,3 @@ app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine(
 app.Run();
 
 static string ServerAddress(HttpRequest req) => $"{req.Scheme}://{req.Host}";
-
-/// <summary>Public so a test can host the server in-process if it wants to.</summary>
-public partial class Program;

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
@@ -56,7 +57,7 @@ public static class TestServer
         var start = new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Url}") { RedirectStandardOutput = true };
         start.Environment["GALNONIA_SERVER_DATA"] = Data;
         _server = Process.Start(start);
-        _server.OutputDataReceived += (_, e) => Output.Add(e.Data);
+        _server.OutputDataReceived += (_, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
         _server.BeginOutputReadLine();
         AppDomain.CurrentDomain.ProcessExit += (_, _) =>
         {
@@ -73,8 +74,28 @@ public static class TestServer
         throw new InvalidOperationException("The server stand-in did not start");
     }
 
-    /// <summary>What the server printed (e-mail codes, usage logs).</summary>
-    public static List<string> Output { get; } = new();
+    /// <summary>What the server printed (e-mail codes, usage logs), in order; filled from the reader thread.</summary>
+    public static ConcurrentQueue<string> Output { get; } = new();
+
+    /// <summary>The usage logs the server printed so far ("[log] key=value, ...", without the prefix).</summary>
+    public static IEnumerable<string> Logs => Output.Where(l => l.StartsWith("[log] ")).Select(l => l["[log] ".Length..]);
+
+    /// <summary>
+    /// The last e-mail code the server printed for login ("[mail] verification code for login: code"). The
+    /// line of a request of its own marks when every line printed before has been read.
+    /// </summary>
+    public static async Task<string> LastCodeAsync(string login)
+    {
+        var mark = "/api/pages/" + Guid.NewGuid().ToString("N");
+        using (var http = new HttpClient())
+            await http.GetAsync(Url + mark);
+        var clock = Stopwatch.StartNew();
+        while (!Output.Contains($"[http] GET {mark} -> 200") && clock.Elapsed.TotalSeconds < 10)
+            await Task.Delay(10);
+
+        var prefix = $"[mail] verification code for {login}: ";
+        return Output.LastOrDefault(l => l.StartsWith(prefix))?[prefix.Length..];
+    }
 
     public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>()
         .UseSkia()

@@ -68,9 +68,7 @@ public class CatalogueTests
 
         var ad = carousel.Advertising[1];
         Assert.Equal(ad.ButtonLink, await OpenedLinkAsync(() => ad.GoByLinkCommand.Execute(null)));
-        using var http = new HttpClient();
-        Assert.True(await TestApp.Until(() => http.GetStringAsync(TestServer.Url + "/api/log/getAll").Result
-            .Contains($"\"advertisingId\":\"{ad.Id}\""), 5), "no advert log");
+        Assert.True(await TestApp.Until(() => TestServer.Logs.Any(l => l.Split(", ").Contains($"advertisingId={ad.Id}")), 5), "no advert log");
     }
 
     /// <summary>The link the action hands to xdg-open (a recording stand-in first on PATH).</summary>

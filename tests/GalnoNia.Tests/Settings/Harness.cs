@@ -43,10 +43,7 @@ internal static class Harness
     }
 
     public static async Task<string> LastCode(string login)
-    {
-        using var http = new HttpClient();
-        return await http.GetStringAsync($"{TestServer.Url}/api/debug/lastCode?login={Uri.EscapeDataString(login)}");
-    }
+        => Assert.IsType<string>(await TestServer.LastCodeAsync(login));
 
     public static string NewLogin() => $"u{Guid.NewGuid():N}@example.org";
 
