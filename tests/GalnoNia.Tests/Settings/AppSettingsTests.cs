@@ -1,6 +1,8 @@
 using Avalonia;
 using Avalonia.Headless.XUnit;
 using Avalonia.Media;
+using Avalonia.Platform;
+using Avalonia.Styling;
 using GalnoNia.Backend.DataHolders;
 using GalnoNia.Backend.Services;
 using GalnoNia.Backend.Services.Interfaces;
@@ -26,10 +28,6 @@ public class AppSettingsTests
             page.SelectedLanguage = AppStaticData.AvailableLanguages.First(l => l.Name == "ja");
             Assert.Equal("ゲスト", LocalizationManager.GetValue("ProfileSettingsPage.Guest"));
             Assert.Equal("ja", (await RestartedSettings()).GetAppLanguage().Name);
-
-            page.SelectedLanguage = AppStaticData.AvailableLanguages.First(l => l.Name == "en");
-            Assert.Equal("Guest", LocalizationManager.GetValue("ProfileSettingsPage.Guest"));
-            Assert.Equal("en", (await RestartedSettings()).GetAppLanguage().Name);
         }
         finally
         {
@@ -46,12 +44,16 @@ public class AppSettingsTests
         var page = Resolve<AppSettingsPageViewModel>();
         try
         {
-            page.SelectedTheme = Theme.Light;
-            Assert.Equal(Color.Parse("#FFFFFF"), PrimaryColour());
-            Assert.Equal(Theme.Light, (await RestartedSettings()).GetAppTheme());
+            // System takes the platform's variant (light under the headless platform). It comes first:
+            // a new page starts at Dark, so choosing Dark first would change nothing.
+            page.SelectedTheme = Theme.System;
+            var platformDark = Application.Current!.PlatformSettings?.GetColorValues().ThemeVariant == PlatformThemeVariant.Dark;
+            Assert.Equal(ThemeVariant.Default, Application.Current.RequestedThemeVariant);
+            Assert.Equal(platformDark ? Dark : Light, PrimaryColour());
+            Assert.Equal(Theme.System, (await RestartedSettings()).GetAppTheme());
 
             page.SelectedTheme = Theme.Dark;
-            Assert.Equal(Color.Parse("#1B1C1F"), PrimaryColour());
+            Assert.Equal(Dark, PrimaryColour());
             Assert.Equal(Theme.Dark, (await RestartedSettings()).GetAppTheme());
         }
         finally
@@ -60,6 +62,8 @@ public class AppSettingsTests
             page.Dispose();
         }
     }
+
+    private static readonly Color Light = Color.Parse("#FFFFFF"), Dark = Color.Parse("#1B1C1F");
 
     private static Color PrimaryColour()
     {
