@@ -4,11 +4,13 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Threading;
 using GalnoNia.Backend.Utils;
 using Prism.Ioc;
 using GalnoNia.Tests;
+using Xunit;
 
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(TestServer))]
 // One App for the whole run (the default makes a new App and dispatcher per test, while the program's
@@ -28,6 +30,8 @@ public static class TestServer
     public static string Root { get; private set; }
     public static string Data { get; private set; }
     public static string Url { get; private set; }
+    /// <summary>The run's temporary folder, removed when the run ends.</summary>
+    public static string Temp { get; private set; }
     private static Process _server;
 
     [ModuleInitializer]
@@ -36,7 +40,7 @@ public static class TestServer
         Root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(Root, "GalnoNia.sln")))
             Root = Path.GetDirectoryName(Root);
-        var temp = Directory.CreateTempSubdirectory("galnonia-tests").FullName;
+        var temp = Temp = Directory.CreateTempSubdirectory("galnonia-tests").FullName;
         Data = Path.Combine(temp, "ServerData");
         CopyFolder(Path.Combine(Root, "stubs/ApiServer/Data"), Data);
 
@@ -139,4 +143,24 @@ public static class TestApp
         }
         return true;
     }
+
+    /// <summary>A new empty folder under the run's temporary folder.</summary>
+    public static string NewFolder() => Directory.CreateDirectory(Path.Combine(TestServer.Temp, Guid.NewGuid().ToString("N"))).FullName;
+
+    /// <summary>Runs show and returns the dialog window it opens.</summary>
+    public static async Task<Window> OpenDialog(Action show)
+    {
+        Window opened = null;
+        using (Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => opened ??= w))
+        {
+            show();
+            Assert.True(await Until(() => opened != null, 15), "Timed out waiting for a dialog window");
+        }
+        return opened;
+    }
+
+    /// <summary>Runs show and returns the view model of the dialog it opens, which must be a T.</summary>
+    public static async Task<T> OpenDialog<T>(Action show) => ViewModelOf<T>(await OpenDialog(show));
+
+    public static T ViewModelOf<T>(Window dialog) => Assert.IsType<T>(((Control)dialog.Content!).DataContext);
 }

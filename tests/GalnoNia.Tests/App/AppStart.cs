@@ -6,7 +6,6 @@ using Avalonia.Platform.Storage;
 using Hypocrite.Core.Interfaces.Presentation;
 using Hypocrite.Core.Interfaces;
 using Prism.Ioc;
-using Prism.Mvvm;
 using Prism.Regions;
 using GalnoNia.ViewModels;
 using GalnoNia.Views;
@@ -56,22 +55,6 @@ public static class AppStart
         Assert.True(await Until(() => TopLevel.GetTopLevel(page = regions["HomeLowerRegion"].Views.OfType<T>().FirstOrDefault()) != null),
             "tab not shown");
         return page;
-    }
-
-    /// <summary>The view model of the first view the action makes (a dialog it opens).</summary>
-    public static T Opened<T>(Action open) where T : class
-    {
-        var factory = ViewModelLocator.ViewModelFactory;
-        T found = null;
-        ViewModelLocator.ViewModelFactory = view =>
-        {
-            var viewModel = factory(view);
-            found ??= viewModel as T;
-            return viewModel;
-        };
-        try { open(); }
-        finally { ViewModelLocator.ViewModelFactory = factory; }
-        return found;
     }
 }
 

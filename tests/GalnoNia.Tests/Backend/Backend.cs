@@ -13,8 +13,6 @@ namespace GalnoNia.Tests.Backend;
 /// </summary>
 internal static class Backend
 {
-    public static string NewFolder() => Directory.CreateTempSubdirectory("galnonia-backend").FullName;
-
     /// <summary>Downloads as the program does: a new DownloadService, then the progress waiter it leaves is removed.</summary>
     public static async Task DownloadAsync(Product product, bool isUpdate, bool checkRealFiles, string dir, string outDir)
     {

@@ -36,7 +36,7 @@ public class DownloadTests
     {
         await TestApp.StartAsync();
         var demo = (await TestApp.Resolve<IAppService>().ReadAppsTaskAsync()).Single(x => x.Name == "GalnoNiaDemo");
-        var folder = Backend.NewFolder();
+        var folder = TestApp.NewFolder();
         var dir = $"{folder}/{demo.Name}";
         var download = TestApp.Resolve<DownloadService>();
         using var entries = Backend.KeepProductEntries();
@@ -80,7 +80,7 @@ public class DownloadTests
     {
         await TestApp.StartAsync();
         var product = new Product { Id = 990, Name = "Outside", DownloadLink = TestServer.Url + "/api/advertising/getAll?p=" };
-        var folder = Backend.NewFolder();
+        var folder = TestApp.NewFolder();
         var dir = $"{folder}/install";
         using var entries = Backend.KeepProductEntries();
         using var served = Backend.ServeFile("advertising.json", """

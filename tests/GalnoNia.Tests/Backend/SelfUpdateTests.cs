@@ -26,7 +26,7 @@ public class SelfUpdateTests
         Assert.Equal("GalnoNia", own?.Name);
         var build = Path.Combine(TestServer.Data, "Products/galnonia/v9");
         var served = Path.Combine(build, CommonHelper.GetPlatformFolderName());
-        var install = Backend.NewFolder();
+        var install = TestApp.NewFolder();
         var update = install + "/temp_softhub_update";
         var download = TestApp.Resolve<DownloadService>();
         using var entries = Backend.KeepProductEntries();

@@ -24,9 +24,8 @@ namespace GalnoNia.Tests.Home;
 /// The product jobs, through the products page the started program shows (its view model and model,
 /// the buttons its bindings show) against the server stand-in. Each test leaves the demo uninstalled.
 /// </summary>
-public class ProductsTests : IDisposable
+public class ProductsTests
 {
-    private readonly List<string> _folders = new();
     private ProductsPageView _view;
     private ProductsPageViewModel Vm => (ProductsPageViewModel)_view.DataContext;
     private Product Demo => Vm.Products.Single(p => p.Name == "GalnoNiaDemo");
@@ -78,7 +77,7 @@ public class ProductsTests : IDisposable
     public async Task CancelDuringDownloadStopsAndCleansTheFolder()
     {
         await OpenPageAsync();
-        var parent = NewFolder();
+        var parent = TestApp.NewFolder();
         Picker.Next = parent;
         Vm.InstallAppCommand.Execute(Demo);
         Picker.Next = null;
@@ -87,7 +86,7 @@ public class ProductsTests : IDisposable
 
         try
         {
-            AppStart.Opened<ConfirmDialogViewModel>(() => Vm.CancelDownloadCommand.Execute(Demo)).YesCommand.Execute(null);
+            (await TestApp.OpenDialog<ConfirmDialogViewModel>(() => Vm.CancelDownloadCommand.Execute(Demo))).YesCommand.Execute(null);
 
             Assert.True(await TestApp.Until(() => !Demo.IsDownloading), "the install did not end");
             Assert.False(Directory.Exists(folder));
@@ -158,11 +157,12 @@ public class ProductsTests : IDisposable
         var folder = await InstallDemoAsync();
         try
         {
-            AppStart.Opened<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo)).NoCommand.Execute(null);
-            await TestApp.Until(() => false, 1);
+            var dialog = await TestApp.OpenDialog(() => Vm.RemoveAppCommand.Execute(Demo));
+            TestApp.ViewModelOf<ConfirmDialogViewModel>(dialog).NoCommand.Execute(null);
+            Assert.True(await TestApp.Until(() => !dialog.IsVisible), "the dialog stayed open");
             Assert.True(Directory.Exists(folder) && Demo.IsProductInstalled);
 
-            AppStart.Opened<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo)).YesCommand.Execute(null);
+            (await TestApp.OpenDialog<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo))).YesCommand.Execute(null);
             Assert.True(await TestApp.Until(() => !Demo.IsProductInstalled), "still installed");
             Assert.False(Directory.Exists(folder));
             Assert.True(string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder));
@@ -176,14 +176,14 @@ public class ProductsTests : IDisposable
     public async Task LinkExistingInstallTakesItsExecutableAndRejectsOtherFiles()
     {
         await OpenPageAsync();
-        var folder = Path.Combine(NewFolder(), "My Demo");
+        var folder = Path.Combine(TestApp.NewFolder(), "My Demo");
         Directory.CreateDirectory(folder);
         foreach (var file in new[] { "galnonia-demo", "readme.txt" })
             File.Copy(Path.Combine(TestServer.Data, "Products/demo/v1", CommonHelper.GetPlatformFolderName(), file), Path.Combine(folder, file));
         try
         {
             Picker.Next = Path.Combine(folder, "readme.txt");
-            var message = AppStart.Opened<MessageDialogViewModel>(() => Vm.SelectInstalledAppCommand.Execute(Demo));
+            var message = await TestApp.OpenDialog<MessageDialogViewModel>(() => Vm.SelectInstalledAppCommand.Execute(Demo));
             Assert.Contains("galnonia-demo", message.Message);
             message.OKCommand.Execute(null);
             Assert.True(string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder));
@@ -199,14 +199,6 @@ public class ProductsTests : IDisposable
             await RemoveDemoAsync();
         }
     }
-
-    private string NewFolder()
-    {
-        _folders.Add(Directory.CreateTempSubdirectory("galnonia-home").FullName);
-        return _folders[^1];
-    }
-
-    public void Dispose() => _folders.Where(Directory.Exists).ToList().ForEach(f => Directory.Delete(f, true));
 
     private static string SettingsFile =>
         Path.Combine(PlatformUtils.GetApplicationDataFolder(), "SoftHubSettings", "SoftHubStaticSettings.shs");
@@ -228,7 +220,7 @@ public class ProductsTests : IDisposable
 
     private async Task<string> InstallDemoAsync()
     {
-        Picker.Next = NewFolder();
+        Picker.Next = TestApp.NewFolder();
         Vm.InstallAppCommand.Execute(Demo);
         var folder = Path.Combine(Picker.Next, Demo.Name);
         Picker.Next = null;
@@ -241,7 +233,7 @@ public class ProductsTests : IDisposable
     {
         if (!string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder))
         {
-            AppStart.Opened<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo))?.YesCommand.Execute(null);
+            (await TestApp.OpenDialog<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo))).YesCommand.Execute(null);
             await TestApp.Until(() => !Demo.IsProductInstalled);
         }
     }

@@ -8,31 +8,14 @@ using Xunit;
 namespace GalnoNia.Tests.Settings;
 
 /// <summary>
-/// The App's container, started as the loading window starts it, plus ways to watch dialogs open and
-/// to make throwaway accounts on the server stand-in.
+/// Shows pages in their own window and makes throwaway accounts on the server stand-in, and
+/// reads the codes it mails.
 /// </summary>
 internal static class Harness
 {
     /// <summary>Waits until the background work (async void handlers) gives the expected state.</summary>
     public static async Task Until(Func<bool> condition, string what)
         => Assert.True(await TestApp.Until(condition, 15), "Timed out waiting for " + what);
-
-    /// <summary>Runs show and returns the dialog window it opens.</summary>
-    public static async Task<Window> OpenDialog(Action show)
-    {
-        Window opened = null;
-        using (Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => opened ??= w))
-        {
-            show();
-            await Until(() => opened != null, "a dialog window");
-        }
-        return opened;
-    }
-
-    /// <summary>Runs show and returns the view model of the dialog it opens, which must be a T.</summary>
-    public static async Task<T> OpenDialog<T>(Action show) => ViewModelOf<T>(await OpenDialog(show));
-
-    public static T ViewModelOf<T>(Window dialog) => Assert.IsType<T>(((Control)dialog.Content!).DataContext);
 
     /// <summary>Shows a page view in its own window, so its view model gets OnViewReady/OnViewAttached.</summary>
     public static (Window Window, T ViewModel) ShowPage<T>(Control view)
