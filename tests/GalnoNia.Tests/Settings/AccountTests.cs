@@ -8,6 +8,7 @@ using GalnoNia.Backend.Database.Services.Interfaces;
 using GalnoNia.Backend.Services.Interfaces;
 using GalnoNia.Backend.Utils;
 using GalnoNia.Extensions;
+using GalnoNia.Tests.Start;
 using GalnoNia.ViewModels.DialogViewModels;
 using GalnoNia.ViewModels.SettingsViewModels;
 using GalnoNia.Views.SettingsViews;
@@ -304,20 +305,21 @@ public class AccountTests
         var path = Path.Combine(Path.GetTempPath(), $"picture-{Guid.NewGuid():N}.png");
         using (var bitmap = new WriteableBitmap(new PixelSize(10, 7), new Vector(96, 96), PixelFormat.Bgra8888, AlphaFormat.Premul))
             bitmap.Save(path);
-        var users = Resolve<IUserService>();
-        (Avalonia.Controls.Window Window, ProfileSettingsPageViewModel ViewModel) shown = default;
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
         try
         {
-            Assert.Equal(HttpStatusCode.OK, (await users.TrySetImageTaskAsync(path)).StatusCode);
-            Assert.Equal(File.ReadAllBytes(path), await users.TryGetImageTaskAsync());
+            Picker.Install();
+            Picker.Next = path;
+            page.EditImageCommand.Execute(null);
 
-            shown = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-            await Until(() => shown.ViewModel.ProfileImage?.PixelSize == new PixelSize(10, 7), "the page to show the picture");
+            await Until(() => page.ProfileImage?.PixelSize == new PixelSize(10, 7), "the page to show the picture");
+            Assert.Equal(File.ReadAllBytes(path), await Resolve<IUserService>().TryGetImageTaskAsync());
         }
         finally
         {
-            shown.Window?.Close();
-            shown.ViewModel?.Dispose();
+            Picker.Next = null;
+            window.Close();
+            page.Dispose();
             File.Delete(path);
             await LogOutAsync();
         }
