@@ -232,10 +232,9 @@ public class ProductsTests
     private async Task RemoveDemoAsync()
     {
         if (!string.IsNullOrEmpty(Settings.GetJsonProduct(Demo)?.PathToFolder))
-        {
             (await TestApp.OpenDialog<ConfirmDialogViewModel>(() => Vm.RemoveAppCommand.Execute(Demo))).YesCommand.Execute(null);
-            await TestApp.Until(() => !Demo.IsProductInstalled);
-        }
+        // The remove ends when the list is reloaded and the buttons are enabled again.
+        await TestApp.Until(() => !Demo.IsProductInstalled && !Demo.DisableButtons);
     }
 
     private static string ReadSetting(string folder, string key) =>
