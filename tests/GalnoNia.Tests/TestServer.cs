@@ -1,13 +1,16 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Threading;
 using GalnoNia.Backend.Utils;
 using Prism.Ioc;
 using GalnoNia.Tests;
+using Xunit;
 
 [assembly: Avalonia.Headless.AvaloniaTestApplication(typeof(TestServer))]
 // One App for the whole run (the default makes a new App and dispatcher per test, while the program's
@@ -27,6 +30,8 @@ public static class TestServer
     public static string Root { get; private set; }
     public static string Data { get; private set; }
     public static string Url { get; private set; }
+    /// <summary>The run's temporary folder, removed when the run ends.</summary>
+    public static string Temp { get; private set; }
     private static Process _server;
 
     [ModuleInitializer]
@@ -35,7 +40,7 @@ public static class TestServer
         Root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(Root, "GalnoNia.sln")))
             Root = Path.GetDirectoryName(Root);
-        var temp = Directory.CreateTempSubdirectory("galnonia-tests").FullName;
+        var temp = Temp = Directory.CreateTempSubdirectory("galnonia-tests").FullName;
         Data = Path.Combine(temp, "ServerData");
         CopyFolder(Path.Combine(Root, "stubs/ApiServer/Data"), Data);
 
@@ -56,7 +61,7 @@ public static class TestServer
         var start = new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Url}") { RedirectStandardOutput = true };
         start.Environment["GALNONIA_SERVER_DATA"] = Data;
         _server = Process.Start(start);
-        _server.OutputDataReceived += (_, e) => Output.Add(e.Data);
+        _server.OutputDataReceived += (_, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
         _server.BeginOutputReadLine();
         AppDomain.CurrentDomain.ProcessExit += (_, _) =>
         {
@@ -73,8 +78,28 @@ public static class TestServer
         throw new InvalidOperationException("The server stand-in did not start");
     }
 
-    /// <summary>What the server printed (e-mail codes, usage logs).</summary>
-    public static List<string> Output { get; } = new();
+    /// <summary>What the server printed (e-mail codes, usage logs), in order; filled from the reader thread.</summary>
+    public static ConcurrentQueue<string> Output { get; } = new();
+
+    /// <summary>The usage logs the server printed so far ("[log] key=value, ...", without the prefix).</summary>
+    public static IEnumerable<string> Logs => Output.Where(l => l.StartsWith("[log] ")).Select(l => l["[log] ".Length..]);
+
+    /// <summary>
+    /// The last e-mail code the server printed for login ("[mail] verification code for login: code"). The
+    /// line of a request of its own marks when every line printed before has been read.
+    /// </summary>
+    public static async Task<string> LastCodeAsync(string login)
+    {
+        var mark = "/api/pages/" + Guid.NewGuid().ToString("N");
+        using (var http = new HttpClient())
+            await http.GetAsync(Url + mark);
+        var clock = Stopwatch.StartNew();
+        while (!Output.Contains($"[http] GET {mark} -> 200") && clock.Elapsed.TotalSeconds < 10)
+            await Task.Delay(10);
+
+        var prefix = $"[mail] verification code for {login}: ";
+        return Output.LastOrDefault(l => l.StartsWith(prefix))?[prefix.Length..];
+    }
 
     public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>()
         .UseSkia()
@@ -118,4 +143,24 @@ public static class TestApp
         }
         return true;
     }
+
+    /// <summary>A new empty folder under the run's temporary folder.</summary>
+    public static string NewFolder() => Directory.CreateDirectory(Path.Combine(TestServer.Temp, Guid.NewGuid().ToString("N"))).FullName;
+
+    /// <summary>Runs show and returns the dialog window it opens.</summary>
+    public static async Task<Window> OpenDialog(Action show)
+    {
+        Window opened = null;
+        using (Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => opened ??= w))
+        {
+            show();
+            Assert.True(await Until(() => opened != null, 15), "Timed out waiting for a dialog window");
+        }
+        return opened;
+    }
+
+    /// <summary>Runs show and returns the view model of the dialog it opens, which must be a T.</summary>
+    public static async Task<T> OpenDialog<T>(Action show) => ViewModelOf<T>(await OpenDialog(show));
+
+    public static T ViewModelOf<T>(Window dialog) => Assert.IsType<T>(((Control)dialog.Content!).DataContext);
 }
