@@ -12,6 +12,7 @@ using Hypocrite.Core.Events;
 using Hypocrite.Core.Interfaces;
 using Hypocrite.Mvvm;
 using Prism.Events;
+using Prism.Ioc;
 using Prism.Services.Dialogs;
 
 namespace Hypocrite.Services
@@ -60,10 +61,13 @@ namespace Hypocrite.Services
         [Injection]
         private IEventAggregator EventAggregator { get; set; }
 
+        [Injection]
+        private IContainerProvider Container { get; set; }
+
         public void ShowDialog<TView, TViewModel, TValue>(Action<TViewModel> init, Action<DialogResult<TValue>> callback,
-            Window owner = null) where TView : Control, new() where TViewModel : class
+            Window owner = null) where TView : Control where TViewModel : class
         {
-            var view = new TView();
+            var view = Container.Resolve<TView>();
             var viewModel = view.DataContext as TViewModel;
             init?.Invoke(viewModel);
 

@@ -22,12 +22,12 @@ namespace Prism.Services.Dialogs
     public interface IDialogService
     {
         /// <summary>
-        /// Creates TView (its XAML auto-wires the view model), calls init with the view's DataContext
+        /// Resolves TView from the container (its XAML auto-wires the view model), calls init with the view's DataContext
         /// as TViewModel, shows the view in its own borderless window over owner (the desktop main
         /// window when null) and, when the view model closes the dialog (or the window is closed,
         /// which counts as Cancel), calls callback with the result and value.
         /// </summary>
         void ShowDialog<TView, TViewModel, TValue>(Action<TViewModel> init, Action<DialogResult<TValue>> callback,
-            Window owner = null) where TView : Control, new() where TViewModel : class;
+            Window owner = null) where TView : Control where TViewModel : class;
     }
 }

@@ -6,14 +6,15 @@ using GalnoNia.Interfaces;
 using GalnoNia.Interfaces.Home;
 using GalnoNia.Interfaces.Settings;
 using GalnoNia.Views;
+using GalnoNia.Views.DialogViews;
 using GalnoNia.Views.HomeViews;
 using GalnoNia.Views.SettingsViews;
 
 namespace GalnoNia.Modules
 {
     /// <summary>
-    /// Registers the pages for region navigation by their interfaces and puts the main page into
-    /// the main window.
+    /// Registers the pages for region navigation by their interfaces and the dialogs, and puts the
+    /// main page into the main window.
     /// </summary>
     public class MainModule : IModule
     {
@@ -31,6 +32,20 @@ namespace GalnoNia.Modules
 
             containerRegistry.Register<IProfileSettingsView, ProfileSettingsPageView>();
             containerRegistry.Register<IAppSettingsView, AppSettingsPageView>();
+
+            // The dialog service builds each dialog view through the container.
+            containerRegistry.Register<ConfirmDialogView, ConfirmDialogView>();
+            containerRegistry.Register<EditEmailDialogView, EditEmailDialogView>();
+            containerRegistry.Register<EditPasswordDialogView, EditPasswordDialogView>();
+            containerRegistry.Register<EnterAccessKeyDialogView, EnterAccessKeyDialogView>();
+            containerRegistry.Register<EnterKeyDialogView, EnterKeyDialogView>();
+            containerRegistry.Register<InputDialogView, InputDialogView>();
+            containerRegistry.Register<LoginDialogView, LoginDialogView>();
+            containerRegistry.Register<MessageDialogView, MessageDialogView>();
+            containerRegistry.Register<ParentManageDialogView, ParentManageDialogView>();
+            containerRegistry.Register<RegisterDialogView, RegisterDialogView>();
+            containerRegistry.Register<ResetPasswordDialogView, ResetPasswordDialogView>();
+            containerRegistry.Register<SparkleDownloadProgressView, SparkleDownloadProgressView>();
         }
 
         public void OnInitialized(IContainerProvider containerProvider)
