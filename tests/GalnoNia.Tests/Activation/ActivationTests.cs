@@ -3,6 +3,7 @@ using Avalonia.Headless.XUnit;
 using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.Database.Services;
 using GalnoNia.Backend.Database.Services.Interfaces;
+using GalnoNia.Backend.Services.Interfaces;
 using GalnoNia.Extensions;
 using GalnoNia.ViewModels;
 using GalnoNia.ViewModels.DialogViewModels;
@@ -89,6 +90,36 @@ public class ActivationTests
         }
         finally
         {
+            page.Dispose();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ChangedAccessTypeIsSavedAndTheListReloads()
+    {
+        await StartAsync();
+        var settings = Resolve<ISettingsService>();
+        var studio = await Studio();
+        var accessTypes = await Resolve<IAccessTypeService>().ReadAccessTypesTaskAsync();
+        var kept = settings.GetCachedAccessTypeId(studio.Id);
+        var (window, page) = ShowPage<ActivationPageViewModel>(new ActivationPageView());
+        try
+        {
+            await Until(() => page.ShownProducts.Count > 0, "the activation lists");
+            page.SelectedTabIndex = 1;
+
+            // As the licence menu's item hands it over: the product with the chosen access type.
+            page.ChangeAccessTypeCommand.Execute((studio, accessTypes[1]));
+
+            Assert.Equal(accessTypes[1].Id, settings.GetCachedAccessTypeId(studio.Id));
+            await Until(() => page.SelectedTabIndex == 0 && !page.DisableAllButtons, "the list to reload");
+            Assert.Equal(new[] { "GalnoNiaDemo" }, page.ShownProducts.Select(p => p.Name));
+        }
+        finally
+        {
+            settings.SetCachedAccessType(studio.Id, accessTypes.FirstOrDefault(x => x.Id == kept) ?? accessTypes[0]);
+            settings.SaveSettings();
+            window.Close();
             page.Dispose();
         }
     }
