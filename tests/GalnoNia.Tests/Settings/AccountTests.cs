@@ -30,8 +30,7 @@ public class AccountTests
     {
         var user = await RegisterAsync();
         await LogOutAsync();
-        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-        try
+        await OnProfilePage(async page =>
         {
             var dialog = await OpenDialog(() => page.LogInCommand.Execute(null));
             var login = ViewModelOf<LoginDialogViewModel>(dialog);
@@ -51,13 +50,7 @@ public class AccountTests
             Assert.False(dialog.IsVisible);
             Assert.Equal(user.Nickname, page.NickName);
             Assert.Equal(user.Login, page.Login);
-        }
-        finally
-        {
-            window.Close();
-            page.Dispose();
-            await LogOutAsync();
-        }
+        });
     }
 
     [AvaloniaFact]
@@ -83,8 +76,7 @@ public class AccountTests
     public async Task LogOutAfterConfirmationReturnsPageToGuest()
     {
         var user = await RegisterAsync();
-        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-        try
+        await OnProfilePage(async page =>
         {
             await Until(() => page.Login == user.Login, "the page to show the user");
 
@@ -94,13 +86,7 @@ public class AccountTests
             await Until(() => !page.IsLoggedIn, "the page to return to the guest");
             Assert.Equal(LocalizationManager.GetValue("ProfileSettingsPage.Guest"), page.NickName);
             Assert.Null(Resolve<ISecurityService>().CurrentUser);
-        }
-        finally
-        {
-            window.Close();
-            page.Dispose();
-            await LogOutAsync();
-        }
+        });
     }
 
     [AvaloniaTheory]
@@ -179,8 +165,7 @@ public class AccountTests
     {
         var user = await RegisterAsync();
         await LogOutAsync();
-        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-        try
+        await OnProfilePage(async page =>
         {
             var login = await OpenDialog<LoginDialogViewModel>(() => page.LogInCommand.Execute(null));
             var dialog = await OpenDialog(() => login.ForgotPasswordCommand.Execute(null));
@@ -197,21 +182,14 @@ public class AccountTests
             var result = await Resolve<IUserService>().TryLogInUserTaskAsync(
                 new User { Login = user.Login, Password = CommonHelper.CreateMD5(NewPassword) });
             Assert.Equal(HttpStatusCode.OK, result.StatusCode);
-        }
-        finally
-        {
-            window.Close();
-            page.Dispose();
-            await LogOutAsync();
-        }
+        });
     }
 
     [AvaloniaFact]
     public async Task ChangeEmailWithCode()
     {
         var user = await RegisterAsync();
-        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-        try
+        await OnProfilePage(async page =>
         {
             await Until(() => page.Login == user.Login, "the page to show the user");
             var dialog = await OpenDialog(() => page.EditLoginCommand.Execute(null));
@@ -226,13 +204,7 @@ public class AccountTests
 
             await Until(() => page.Login == newLogin, "the page to show the new e-mail");
             Assert.False(dialog.IsVisible);
-        }
-        finally
-        {
-            window.Close();
-            page.Dispose();
-            await LogOutAsync();
-        }
+        });
     }
 
     [AvaloniaFact]
@@ -240,8 +212,7 @@ public class AccountTests
     {
         var other = await RegisterAsync();
         await RegisterAsync();
-        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-        try
+        await OnProfilePage(async page =>
         {
             var input = await OpenDialog<InputDialogViewModel>(() => page.EditNicknameCommand.Execute(null));
             Assert.Equal(LocalizationManager.GetValue("RegisterDialog.UsernameRules"), input.HintText);
@@ -255,21 +226,14 @@ public class AccountTests
             input.ResultText = nickname;
             input.OKCommand.Execute(null);
             await Until(() => page.NickName == nickname, "the page to show the new nickname");
-        }
-        finally
-        {
-            window.Close();
-            page.Dispose();
-            await LogOutAsync();
-        }
+        });
     }
 
     [AvaloniaFact]
     public async Task ChangePasswordNeedsTheOldOneThenTheNewOneLogsIn()
     {
         var user = await RegisterAsync();
-        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
-        try
+        await OnProfilePage(async page =>
         {
             var dialog = await OpenDialog(() => page.EditPasswordCommand.Execute(null));
             var edit = ViewModelOf<EditPasswordDialogViewModel>(dialog);
@@ -289,13 +253,7 @@ public class AccountTests
             var result = await Resolve<IUserService>().TryLogInUserTaskAsync(
                 new User { Login = user.Login, Password = CommonHelper.CreateMD5(NewPassword) });
             Assert.Equal(HttpStatusCode.OK, result.StatusCode);
-        }
-        finally
-        {
-            window.Close();
-            page.Dispose();
-            await LogOutAsync();
-        }
+        });
     }
 
     [AvaloniaFact]
@@ -321,6 +279,22 @@ public class AccountTests
             window.Close();
             page.Dispose();
             File.Delete(path);
+            await LogOutAsync();
+        }
+    }
+
+    /// <summary>Shows the profile page, runs the job on it, then closes the page and signs out.</summary>
+    private static async Task OnProfilePage(Func<ProfileSettingsPageViewModel, Task> job)
+    {
+        var (window, page) = ShowPage<ProfileSettingsPageViewModel>(new ProfileSettingsPageView());
+        try
+        {
+            await job(page);
+        }
+        finally
+        {
+            window.Close();
+            page.Dispose();
             await LogOutAsync();
         }
     }
