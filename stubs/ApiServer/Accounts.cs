@@ -110,7 +110,7 @@ public class Accounts
         lock (_lock)
         {
             if (Caller(req, out var token) is not { } user) return Reply(401, "Unauthorized");
-            if (user.Password != Q(req, "oldPassword")) return Reply(400, "CringePassword");
+            if (user.Password != Q(req, "oldPassword")) return Reply(401, "InvalidCredentials");
             if (string.IsNullOrEmpty(Q(req, "password"))) return Reply(400, "CringePassword");
 
             user.Password = Q(req, "password");

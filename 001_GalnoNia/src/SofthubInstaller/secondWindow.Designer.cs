@@ -30,7 +30,7 @@ namespace SofthubInstaller
             InitializeComponent();
 
             //center form with setting text
-            System.Drawing.Graphics g = this.CreateGraphics();
+            using System.Drawing.Graphics g = this.CreateGraphics();
             double formWidth = Convert.ToDouble(this.Width);
             double textWidth = Convert.ToDouble(g.MeasureString(this.Text.Trim(), this.Font).Width);
             int count = Convert.ToInt32((formWidth - textWidth) / 2.5);
@@ -104,16 +104,20 @@ namespace SofthubInstaller
         private void softHubStatus()
         {
             string softhubStatus = getResult("docker ps -a -f name=orchestrator-vhubzz");
-            if (softhubStatus.Contains("Exited") || !softhubStatus.Contains("orchestrator"))
+            // The status loops run on pool threads: the controls are changed on the form's thread.
+            this.Invoke(new Action(() =>
             {
-                labelSoftHubStatus.Text = "Stopped";
-                labelStatus.Image = global::Softhub.Properties.Resources.pending_reboot;
-            }
-            else
-            {
-                labelSoftHubStatus.Text = "Running...";
-                labelStatus.Image = global::Softhub.Properties.Resources.Checkmark;
-            }
+                if (softhubStatus.Contains("Exited") || !softhubStatus.Contains("orchestrator"))
+                {
+                    labelSoftHubStatus.Text = "Stopped";
+                    labelStatus.Image = global::Softhub.Properties.Resources.pending_reboot;
+                }
+                else
+                {
+                    labelSoftHubStatus.Text = "Running...";
+                    labelStatus.Image = global::Softhub.Properties.Resources.Checkmark;
+                }
+            }));
         }
 
         private void serialNumber()
@@ -122,23 +126,26 @@ namespace SofthubInstaller
             if (serialnum.Contains("serial"))
             {
                 var serial = serialnum.Substring(serialnum.Length - 14);
-                labelSerialStauts.Text = serial;
+                this.Invoke(new Action(() => labelSerialStauts.Text = serial));
             }
         }
 
         private void vidooStatus()
         {
             string vdstatus = getResult("docker inspect -f {{.Args}} orchestrator-vhubzz");
-            if (vdstatus.Contains("vidoo"))
+            this.Invoke(new Action(() =>
             {
-                labelVidooStatus.Text = "Yes";
-                buttonOpenVidooUI.Enabled = true;
-            }
-            else
-            {
-                labelVidooStatus.Text = "No";
-                buttonOpenVidooUI.Enabled = false;
-            }
+                if (vdstatus.Contains("vidoo"))
+                {
+                    labelVidooStatus.Text = "Yes";
+                    buttonOpenVidooUI.Enabled = true;
+                }
+                else
+                {
+                    labelVidooStatus.Text = "No";
+                    buttonOpenVidooUI.Enabled = false;
+                }
+            }));
         }
 
         //Docker stop and Docker rm 
@@ -173,7 +180,7 @@ namespace SofthubInstaller
             {
                 var user = getUserName.Substring(27);
                 var username = user.Substring(0, user.Length - 3);
-                labelUserNameStauts.Text = username;
+                this.Invoke(new Action(() => labelUserNameStauts.Text = username));
             }
         }
 
@@ -188,7 +195,7 @@ namespace SofthubInstaller
 
             if (container_ID != orc_image_ID)
             {
-                labelUpdateTip.Text = "Detect new version, please update";
+                this.Invoke(new Action(() => labelUpdateTip.Text = "Detect new version, please update"));
                 update = true;
             }
             else
@@ -200,7 +207,7 @@ namespace SofthubInstaller
         //get wsl Result
         private string getResult(string args, bool nowindow = true, bool err = false)
         {
-            System.Diagnostics.Process p = new System.Diagnostics.Process();
+            using System.Diagnostics.Process p = new System.Diagnostics.Process();
             p.StartInfo.FileName = "wsl.exe ";
             p.StartInfo.Arguments = args;
             p.StartInfo.UseShellExecute = false;
@@ -217,13 +224,15 @@ namespace SofthubInstaller
         //get wsl Result Wait
         static String GetWSLResultWait(string args)
         {
-            System.Diagnostics.Process p = new System.Diagnostics.Process()
+            using System.Diagnostics.Process p = new System.Diagnostics.Process()
             {
                 StartInfo = { FileName = "wsl.exe ", Arguments = args, UseShellExecute = false, CreateNoWindow = true, RedirectStandardError = true, RedirectStandardOutput = true }
             };
             p.Start();
+            // Standard error is read alongside, so a child writing much to it never blocks on a full pipe.
+            var error = p.StandardError.ReadToEndAsync();
             p.WaitForExit(100);
-            return p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+            return p.StandardOutput.ReadToEnd() + error.Result;
         }
 
         private void Form1_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)

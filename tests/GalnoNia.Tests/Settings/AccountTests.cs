@@ -242,7 +242,7 @@ public class AccountTests
             edit.NewPassword = NewPassword;
             edit.OKCommand.Execute(null);
             await Until(() => !edit.DisableAllButtons, "the server's reply");
-            Assert.True(edit.IsPasswordWeakVisible);
+            Assert.True(edit.IsServerErrorVisible);
             Assert.True(dialog.IsVisible);
 
             edit.OldPassword = Password;

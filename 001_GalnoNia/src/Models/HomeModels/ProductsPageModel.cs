@@ -173,8 +173,8 @@ public class ProductsPageModel : BindableObject, IDisposable
         // Get exec path without slashes
         var execPathSplitted = product.ExecPath.Trim('/').Trim('\\').Split('/');
 
-        // Get path without an extension
-        var pathWithoutExtension = DirectoryService.GetPathWithoutFileExtension(uri.AbsolutePath);
+        // Get path without an extension (the local path keeps a Windows drive letter without a leading slash)
+        var pathWithoutExtension = DirectoryService.GetPathWithoutFileExtension(uri.LocalPath);
 
         // Get path to the product folder without an exec path
         var pathWithoutExecutable = DirectoryService.GetFirstPathPart(pathWithoutExtension, execPathSplitted);
@@ -199,7 +199,7 @@ public class ProductsPageModel : BindableObject, IDisposable
         }
 
         // Choose path
-        var toPath = isUpdate ? SettingsService.GetJsonProduct(product).PathToFolder.TrimEnd('/') : $"{Uri.UnescapeDataString(folders[0].Path.AbsolutePath)}/{product.Name}";
+        var toPath = isUpdate ? SettingsService.GetJsonProduct(product).PathToFolder.TrimEnd('/') : $"{folders[0].Path.LocalPath}/{product.Name}";
 
         // Create directory
         Directory.CreateDirectory(toPath);
@@ -427,7 +427,8 @@ public class ProductsPageModel : BindableObject, IDisposable
 
         try
         {
-            while (!_stopCheckRunningAppsThread)
+            // A poller that Dispose dropped ends here even if a later init has cleared the stop flag.
+            while (!_stopCheckRunningAppsThread && _checkRunningAppsThread == Thread.CurrentThread)
             {
                 int count;
                 // The count is read under the lock, but the list may shrink before each item is
@@ -448,7 +449,6 @@ public class ProductsPageModel : BindableObject, IDisposable
                     if (product is null)
                     {
                         // A product removed mid-pass is skipped.
-                        SetRunning(product, false);
                         continue;
                     }
 

@@ -72,7 +72,8 @@ public class EditPasswordDialogViewModel : DialogViewModelBase
         
         IsPasswordWeakVisible = authResult.ServerReply == "CringePassword";
         
-        IsServerErrorVisible = authResult.StatusCode == HttpStatusCode.InternalServerError;
+        // Any other refusal (a wrong old password among them) keeps the dialog open as well.
+        IsServerErrorVisible = authResult.StatusCode != HttpStatusCode.OK && !IsPasswordWeakVisible;
 
         if (IsPasswordWeakVisible || IsServerErrorVisible)
         {

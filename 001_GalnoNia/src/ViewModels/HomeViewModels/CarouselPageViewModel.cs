@@ -134,6 +134,7 @@ public class CarouselPageViewModel : ViewModelBase, IRegionMemberLifetime, IDisp
 
     public void Dispose()
     {
+        _dispatcherTimer?.Stop();
         EventAggregator.GetEvent<InternetConnectionChangedEvent>().Unsubscribe(OnInternetConnectionChanged);
         Model.PropertyChanged -= OnModelPropertyChanged;
     }

@@ -130,6 +130,7 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
     private async void UpdateProfileImage()
     {
         var data = await UserService?.TryGetImageTaskAsync();
+        var oldImage = ProfileImage;
 
         // Null or empty data, for a guest or a failed load, falls back to the guest picture.
         if (data != null && data.Length > 0)
@@ -142,6 +143,10 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
         {
             ProfileImage = _guestProfileImage;
         }
+
+        // The replaced picture is released, unless it is the shared guest picture.
+        if (oldImage != _guestProfileImage && oldImage != ProfileImage)
+            oldImage?.Dispose();
     }
 
     private void OnEditLoginCommand()
@@ -227,9 +232,9 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
             return;
         }
 
-        // The picked file URI is percent-encoded, so it is decoded before being used as a file
-        // path.
-        string path = Uri.UnescapeDataString(files[0].Path.AbsolutePath);
+        // The local path of the picked file URI is decoded and keeps a Windows drive letter
+        // without a leading slash.
+        string path = files[0].Path.LocalPath;
 
         var result = await UserService.TrySetImageTaskAsync(path);
 
