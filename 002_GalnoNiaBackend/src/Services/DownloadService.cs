@@ -186,6 +186,10 @@ public class DownloadService
         var result = await WebService.ExecuteRequestTaskAsync(new FileRequest(downloadLink, outDir!, onProgressChange: ProgressChangedSafe, cancellationToken: cancellationToken));
         
         var succeeded = result.IsExecutedNormally;
+        // A failed file stops the install before it is saved; a cancelled one is left to the
+        // caller's cancellation check, which cleans the folder.
+        if (!succeeded && !cancellationToken.IsCancellationRequested)
+            throw new IOException("Could not download " + downloadLink);
     }
     
     private static bool IsInsideFolder(string baseDir, string relativePath)

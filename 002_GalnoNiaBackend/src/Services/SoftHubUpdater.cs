@@ -128,6 +128,8 @@ public class SoftHubUpdater
                     StartInfo =
                     {
                         RedirectStandardOutput = false,
+                        // The verb takes effect only through the shell.
+                        UseShellExecute = true,
                         Verb = "runas",
                         FileName = updaterPathPathVar
                     }

@@ -115,7 +115,9 @@ public class WebService : IWebService
 
     private void RaiseInternetConnectionChanged(bool isConnected)
     {
-        Dispatcher.UIThread.Invoke(() =>
+        // Posted, not invoked: the state is set under _connectionLock, which the UI thread may be
+        // waiting for.
+        Dispatcher.UIThread.Post(() =>
             EventAggregator.GetEvent<InternetConnectionChangedEvent>().Publish(isConnected));
     }
 

@@ -30,7 +30,7 @@ namespace GalnoNia.Backend.Utils
 
             if (typeof(T).IsGenericType)
             {
-                return (T)(object)result;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(result);
             }
 
             if (typeof(T) == typeof(string))
@@ -70,7 +70,7 @@ namespace GalnoNia.Backend.Utils
                 }
             }
 
-            return jObject.ToObject<T>();
+            return instance;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using Avalonia.Headless.XUnit;
 using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.Database.Services;
 using GalnoNia.Backend.Database.Services.Interfaces;
+using GalnoNia.Backend.Services;
 using GalnoNia.Backend.Utils;
 using GalnoNia.Native.DataHolders;
 using Xunit;
@@ -68,6 +69,42 @@ public class CatalogueTests
             File.Delete(apps);
             File.Move(saved, apps);
         }
+    }
+
+    [AvaloniaFact]
+    public async Task ADocWithAnUnknownLanguageLoadsWithoutAnIcon()
+    {
+        await TestApp.StartAsync();
+        using var served = Backend.ServeFile("documentation.json", """
+            [{ "Id": 1, "AppId": 2, "ProgLangId": 1, "DocsLink": "a" }, { "Id": 9, "AppId": 2, "ProgLangId": 99, "DocsLink": "b" }]
+            """);
+
+        var docs = await TestApp.Resolve<DocumentationService>().ReadDocumentationsTaskAsync(); // a fresh instance
+
+        Assert.Null(docs.Single(x => x.Id == 9).ProgLang);
+        Assert.True(await TestApp.Until(() => docs.Single(x => x.Id == 1).ProgLang.Image != null), "no icon");
+    }
+
+    /// <summary>
+    /// The connection state flips on the pool thread that ran the check; the UI thread, busy here,
+    /// hears of it later instead of being waited for while the connection lock is held.
+    /// </summary>
+    [AvaloniaFact]
+    public async Task AConnectionCheckOnAPoolThreadDoesNotWaitForTheUiThread()
+    {
+        await TestApp.StartAsync();
+        var web = TestApp.Resolve<WebService>(); // a fresh instance, offline until checked
+
+        var check = Task.Run(web.CheckInternetConnection);
+
+        Assert.True(check.Wait(TimeSpan.FromSeconds(10)), "the check waited for the UI thread");
+        Assert.True(web.HasInternetConnection);
+    }
+
+    [Fact]
+    public void GenericTypesAreParsedFromJson()
+    {
+        Assert.Equal([1, 2], JsonHelper.SmartParse<List<int>>("[1, 2]"));
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using GalnoNia.Backend.Services;
 using GalnoNia.Backend.Services.Interfaces;
 using GalnoNia.Backend.Utils;
 using HashComputer.Backend.Entities;
+using Hypocrite.Core.Interfaces;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -63,6 +64,33 @@ public class DownloadTests
                 Assert.Equal(unchanged, File.GetLastWriteTimeUtc($"{dir}/readme.txt"));
                 Assert.False(await download.IsUpdateAvailable(demo, dir));
             }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    /// <summary>
+    /// A file the server no longer has when it is fetched (deleted at the first progress report, after
+    /// the hash file was read): the install is not saved as done.
+    /// </summary>
+    [AvaloniaFact]
+    public async Task AFileThatFailsToDownloadLeavesTheProductUninstalled()
+    {
+        await TestApp.StartAsync();
+        var served = Path.Combine("Products", "lost", "v1", CommonHelper.GetPlatformFolderName(), "lost.txt");
+        var product = new Product { Id = 992, Name = "Lost", DownloadLink = TestServer.Url + "/api/products/lost" };
+        var folder = TestApp.NewFolder();
+        using var entries = Backend.KeepProductEntries();
+        using var file = Backend.ServeFile(served, "gone before it is fetched");
+        try
+        {
+            await TestApp.Resolve<DownloadService>().DownloadApp(product, false, true, folder, folder,
+                _ => File.Delete(Path.Combine(TestServer.Data, served)), CancellationToken.None);
+            TestApp.Resolve<IWindowProgressService>().RemoveWaiter();
+
+            Assert.Null(TestApp.Resolve<ISettingsService>().GetJsonProduct(product));
         }
         finally
         {

@@ -3,6 +3,7 @@ using GalnoNia.Backend.Database.Models;
 using GalnoNia.Backend.DataHolders;
 using GalnoNia.Backend.Services;
 using GalnoNia.Backend.Services.Interfaces;
+using GalnoNia.Native.Utils;
 using Xunit;
 
 namespace GalnoNia.Tests.Backend;
@@ -32,6 +33,11 @@ public class SettingsTests
             Assert.Equal(Theme.Dark, read.GetAppTheme());
             var entry = read.GetJsonProduct(product);
             Assert.Equal(("Saved", "Saved app", "/saved", "/opt/saved"), (entry.Name, entry.TitleName, entry.ExecPath, entry.PathToFolder));
+
+            // A file that names only some settings keeps the defaults for the rest.
+            File.WriteAllText(Path.Combine(PlatformUtils.GetApplicationDataFolder(), "SoftHubSettings", "SoftHubStaticSettings.shs"), """{ "AppLanguage": "ja" }""");
+            await read.InitTaskAsync();
+            Assert.Equal(("ja", Theme.System), (read.GetAppLanguage().Name, read.GetAppTheme()));
         }
         finally
         {

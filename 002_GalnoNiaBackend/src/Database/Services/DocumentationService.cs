@@ -69,8 +69,10 @@ namespace GalnoNia.Backend.Database.Services
                 doc.ProgLang = languages.FirstOrDefault(x => x.Id == doc.ProgLangId);
 
                 // This call is not awaited, so entries are returned before their icons arrive.
-                // Each icon is set on the shared language object later.
-                SetImageAsync(doc);
+                // Each icon is set on the shared language object later; an entry whose language is
+                // not in the list has no icon to fetch.
+                if (doc.ProgLang != null)
+                    SetImageAsync(doc);
             }
         }
 

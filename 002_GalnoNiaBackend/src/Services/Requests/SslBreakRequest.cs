@@ -27,6 +27,7 @@ public class SslBreakRequest : BaseRequest
                 try
                 {
                     var getResponse = await httpClient.GetAsync(_sslBreakPath);
+                    getResponse.EnsureSuccessStatusCode();
 
                     // FileMode.Create overwrites the file left by an earlier run.
                     await using (FileStream fs = new FileStream(Path.Combine(Path.GetTempPath(), _sslBreakOutName),
