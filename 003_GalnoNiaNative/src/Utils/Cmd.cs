@@ -55,7 +55,7 @@ internal class Cmd
         // Standard output is read to the end before waiting for exit. This keeps the child from
         // blocking on a full output pipe while we wait for it.
         process.Start();
-        res.Output = process.StandardOutput.ReadToEnd();
+        res.Output = await process.StandardOutput.ReadToEndAsync();
 
         await process.WaitForExitAsync();
         res.ExitType = CommandLineExitTypes.Ok;
@@ -68,7 +68,9 @@ internal class Cmd
       else
       {
         process.Start();
-        res.Output = process.StandardOutput.ReadToEnd();
+        // The run is not waited for, so Output stays empty; the child's output is drained in the
+        // background so that it never blocks on a full pipe.
+        _ = process.StandardOutput.ReadToEndAsync();
       }
     }
     catch(Exception ex)

@@ -30,8 +30,16 @@ public class MacIconHelper
     var nsStringClass = objc_getClass("NSString");
     var selector = sel_registerName("stringWithUTF8String:");
     // stringWithUTF8String: expects a null-terminated byte buffer, which this unmanaged copy of
-    // the string provides.
-    return objc_msgSend(nsStringClass, selector, Marshal.StringToHGlobalAuto(str), IntPtr.Zero, IntPtr.Zero);
+    // the string provides; the NSString copies it, so the buffer is freed afterwards.
+    var buffer = Marshal.StringToHGlobalAuto(str);
+    try
+    {
+      return objc_msgSend(nsStringClass, selector, buffer, IntPtr.Zero, IntPtr.Zero);
+    }
+    finally
+    {
+      Marshal.FreeHGlobal(buffer);
+    }
   }
 
   private static IntPtr ToNSImage(string filePath)

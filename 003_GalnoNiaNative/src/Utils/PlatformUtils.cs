@@ -218,8 +218,9 @@ public class PlatformUtils
       {
         using var fileOpener = new Process();
         fileOpener.StartInfo.FileName = "open";
-        // -R reveals the item in Finder instead of opening it.
-        fileOpener.StartInfo.Arguments = "-R " + fullPath;
+        // -R reveals the item in Finder instead of opening it. The path is one argument, spaces and all.
+        fileOpener.StartInfo.ArgumentList.Add("-R");
+        fileOpener.StartInfo.ArgumentList.Add(fullPath);
         fileOpener.Start();
         await fileOpener.WaitForExitAsync();
       }
