@@ -45,8 +45,9 @@ public class WinManagementService : IManagementService
             // identifier.
             try
             {
-                ManagementObjectSearcher searcher = new("SELECT * FROM Win32_BaseBoard");
-                foreach (var wmiObject in searcher.Get())
+                using ManagementObjectSearcher searcher = new("SELECT * FROM Win32_BaseBoard");
+                using var results = searcher.Get();
+                foreach (var wmiObject in results)
                 {
                     id += wmiObject.Properties["SerialNumber"].Value.ToString()?.Trim() ?? string.Empty;
                     // Only the first result of each query is used.
@@ -60,8 +61,9 @@ public class WinManagementService : IManagementService
 
             try
             {
-                ManagementObjectSearcher searcher = new("SELECT * FROM Win32_BIOS");
-                foreach (var wmiObject in searcher.Get())
+                using ManagementObjectSearcher searcher = new("SELECT * FROM Win32_BIOS");
+                using var results = searcher.Get();
+                foreach (var wmiObject in results)
                 {
                     id += wmiObject.Properties["SerialNumber"].Value.ToString()?.Trim() ?? string.Empty;
                     break;
@@ -74,8 +76,9 @@ public class WinManagementService : IManagementService
 
             try
             {
-                ManagementObjectSearcher searcher = new("SELECT * FROM Win32_OperatingSystem");
-                foreach (var wmiObject in searcher.Get())
+                using ManagementObjectSearcher searcher = new("SELECT * FROM Win32_OperatingSystem");
+                using var results = searcher.Get();
+                foreach (var wmiObject in results)
                 {
                     id += wmiObject.Properties["SerialNumber"].Value.ToString()?.Trim() ?? string.Empty;
                     break;
