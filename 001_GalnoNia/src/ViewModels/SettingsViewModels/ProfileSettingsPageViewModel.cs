@@ -145,7 +145,7 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
         }
 
         // The replaced picture is released, unless it is the shared guest picture.
-        if (oldImage != _guestProfileImage && oldImage != ProfileImage)
+        if (oldImage != _guestProfileImage)
             oldImage?.Dispose();
     }
 
