@@ -105,16 +105,16 @@ public class DirectoryService
       return filePath;
     }
 
-    var fileExtension = filePath.Reverse().ToArray();
-    var extension = ext.Reverse().ToArray();
+    var reversedPath = filePath.Reverse().ToArray();
+    var reversedExtension = ext.Reverse().ToArray();
     for(var i = 0; i < ext.Length; i++)
     {
-      if(extension[i] != fileExtension[i])
+      if(reversedExtension[i] != reversedPath[i])
       {
         throw new ArgumentException("Wrong file extension");
       }
     }
 
-    return new string(fileExtension.Skip(ext.Length).Reverse().ToArray());
+    return new string(reversedPath.Skip(ext.Length).Reverse().ToArray());
   }
 }

@@ -10,11 +10,11 @@ namespace GalnoNia.Native.Utils;
 /// </summary>
 internal class Cmd
 {
-  public Process CreateHiddenProcess(string appPath, string args, CmdOptions k)
+  public Process CreateHiddenProcess(string appPath, string args, CmdOptions options)
   {
     // A null options argument falls back to the shared Default instance. Default is mutable, so
     // changing its properties affects every caller that relies on it.
-    var o = k ?? CmdOptions.Default;
+    var o = options ?? CmdOptions.Default;
 
     return new Process
     {
@@ -40,9 +40,9 @@ internal class Cmd
   /// Standard error is never redirected, so Output holds only what the child writes to standard
   /// output.
   /// </summary>
-  public async Task<CommandLineRunResult> RunAsync(string appPath, string args, CmdOptions o, bool waitForExit)
+  public async Task<CommandLineRunResult> RunAsync(string appPath, string args, CmdOptions options, bool waitForExit)
   {
-    var process = CreateHiddenProcess(appPath, args, o);
+    var process = CreateHiddenProcess(appPath, args, options);
     var res = new CommandLineRunResult
     {
       AppPath = appPath,
