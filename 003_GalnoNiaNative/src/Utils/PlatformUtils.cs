@@ -181,8 +181,7 @@ public class PlatformUtils
 
   public static string GetApplicationDataFolder()
   {
-    var p = GetPlatformType();
-    switch(p)
+    switch(GetPlatformType())
     {
       case PlatformType.Windows:
       case PlatformType.MacOS:
