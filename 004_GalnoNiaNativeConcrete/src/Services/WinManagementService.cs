@@ -54,7 +54,7 @@ public class WinManagementService : IManagementService
                     break;
                 }
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 // ignored
             }
@@ -69,7 +69,7 @@ public class WinManagementService : IManagementService
                     break;
                 }
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 // ignored
             }
@@ -84,7 +84,7 @@ public class WinManagementService : IManagementService
                     break;
                 }
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 // ignored
             }
