@@ -80,7 +80,7 @@ public class EditEmailDialogViewModel : DialogViewModelBase
 
         if (IsLoginExistsVisible)
         {
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
         
@@ -90,7 +90,7 @@ public class EditEmailDialogViewModel : DialogViewModelBase
 
         if (IsServerErrorVisible)
         {
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
         
@@ -98,14 +98,14 @@ public class EditEmailDialogViewModel : DialogViewModelBase
 
         if (IsLoginExistsVisible)
         {
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
 
         if (!IsVerificationTextBoxVisible)
         {
             IsVerificationTextBoxVisible = true;
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
         
@@ -113,7 +113,7 @@ public class EditEmailDialogViewModel : DialogViewModelBase
 
         if (IsCodeErrorVisible)
         {
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
 
@@ -123,7 +123,7 @@ public class EditEmailDialogViewModel : DialogViewModelBase
 
         if (IsServerErrorVisible)
         {
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
         
@@ -131,16 +131,16 @@ public class EditEmailDialogViewModel : DialogViewModelBase
 
         if (IsIncorrectCodeErrorVisible)
         {
-            FalseSetErrors();
+            RemoveWaiters();
             return;
         }
         
-        FalseSetErrors();
+        RemoveWaiters();
         
         CloseDialog(Prism.Services.Dialogs.ButtonResult.OK);
     }
 
-    private void FalseSetErrors()
+    private void RemoveWaiters()
     {
         ProgressService.RemoveWaiter();
         DisableAllButtons = false;
