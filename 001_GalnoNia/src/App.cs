@@ -33,7 +33,7 @@ namespace GalnoNia
         /// Evaluated once when the class is first used, so the settings folder is fixed for the
         /// whole run.
         /// </summary>
-        private static readonly string logFileFolder = Path.Combine(PlatformUtils.GetApplicationDataFolder(), "SoftHubSettings");
+        private static readonly string logFileFolder = Path.Combine(PlatformUtils.GetApplicationDataFolder(), Constants.SOFTHUB_SETTINGS_FOLDER);
         private static readonly string logFileName = "SoftHub.log";
 
         public override void Initialize()
@@ -51,21 +51,21 @@ namespace GalnoNia
                 // When running as a snap package, resources and native libraries are taken from the snap's
                 // folder; otherwise the standard install folder is used.
                 
-                if(Directory.Exists("/snap/softhub/current/usr/share/softhub"))
+                if(Directory.Exists(Constants.SOFTHUB_CURRDIR_LINUX_SNAP))
                 {
                     // The flag is set only when the snap folder exists; the plain install path
                     // leaves it untouched.
                     PlatformUtils.IsRunningInsideSnap = true;
-                    Environment.CurrentDirectory = "/snap/softhub/current/usr/share/softhub";                    
+                    Environment.CurrentDirectory = Constants.SOFTHUB_CURRDIR_LINUX_SNAP;                    
                 }
                 else
                 {
-                    Environment.CurrentDirectory = "/usr/share/softhub";
+                    Environment.CurrentDirectory = Constants.SOFTHUB_CURRDIR_LINUX;
                 }
             }
             else if(PlatformUtils.IsOSX())
             {
-                Environment.CurrentDirectory = "/Applications/SoftHub.app/Contents/MacOS";
+                Environment.CurrentDirectory = Constants.SOFTHUB_CURRDIR_OSX;
             }            
         
             AvaloniaXamlLoader.Load(this);
