@@ -15,8 +15,7 @@ namespace GalnoNia.Converters
             if (value == null)
                 return null;
 
-            var name = value.ToString();
-            return LocalizationManager.GetValue($"AppSettingsPage.Theme{name}");
+            return LocalizationManager.GetValue($"AppSettingsPage.Theme{value}");
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

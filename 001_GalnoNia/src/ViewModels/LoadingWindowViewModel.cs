@@ -34,7 +34,7 @@ namespace GalnoNia.ViewModels
                     {
                         // The callback reports the completed count c out of t; for example 3 of 12
                         // gives 25. It runs on the UI thread because the property is bound.
-                        ProgressValue = (float)c / (float)t * 100f;
+                        ProgressValue = (float)c / t * 100f;
                     });
                 });
 

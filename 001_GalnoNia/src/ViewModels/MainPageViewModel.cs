@@ -135,9 +135,7 @@ namespace GalnoNia.ViewModels
 
         private async void OnInternetConnectionChanged(bool connected)
         {
-            // Non-short-circuit and; both sides are plain bools, so the result is the same as with
-            // the short-circuit form.
-            if(!_pageInited & connected)
+            if(!_pageInited && connected)
                 await InitTaskAsync();
             
             IsInternetProblemTextVisible = !connected;

@@ -239,12 +239,12 @@ public class ProductsPageModel : BindableObject, IDisposable
                     {
                         if (isUpdate)
                         {
-                            product.DownloadDiff = CommonHelper.BytesToString(da.CurrentAndTotal.Item1);
+                            product.DownloadDiff = CommonHelper.BytesToString(da.CurrentAndTotal.current);
                         }
                         else
                         {
                             // Update progress bar data
-                            product.DownloadProgress = (int)((float)da.CurrentAndTotal.Item1 / (float)da.CurrentAndTotal.Item2 * 100f);
+                            product.DownloadProgress = (int)((float)da.CurrentAndTotal.current / da.CurrentAndTotal.total * 100f);
 
                             // Update downloaded and total bytes count
                             product.DownloadDiff = CommonHelper.PrettifyDownloadDiff(da.CurrentAndTotal);
@@ -452,7 +452,6 @@ public class ProductsPageModel : BindableObject, IDisposable
                         continue;
                     }
 
-                    // In MacOS .net process returns 15 letters max
                     string processName = product.ProcessName;
                     if (PlatformUtils.GetPlatformType() == PlatformType.MacOS || PlatformUtils.GetPlatformType() == PlatformType.MacOSArm64)
                     {

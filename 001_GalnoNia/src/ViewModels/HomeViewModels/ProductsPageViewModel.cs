@@ -185,7 +185,7 @@ public class ProductsPageViewModel : ViewModelBase, IDisposable
         {
             await Model.HandleAppInstall(files, product);
         }
-        catch (UnauthorizedAccessException _)
+        catch (UnauthorizedAccessException)
         {
             DialogService.ShowMessageDialog(LocalizationManager.GetValue("ProductsPage.UnauthorizedAccessExceptionTitle"), 
                 LocalizationManager.GetValue("ProductsPage.UnauthorizedAccessExceptionDescription") ?? "");
@@ -307,7 +307,7 @@ public class ProductsPageViewModel : ViewModelBase, IDisposable
             Model.HandleFileSelect(files, product);
             await InitTaskAsync();
         }
-        catch (ArgumentException _)
+        catch (ArgumentException)
         {
             DialogService.ShowMessageDialog(LocalizationManager.GetValue("ProductsPage.InvalidAppFile"), 
                 LocalizationManager.GetValue("ProductsPage.InvalidAppFileDesc") 

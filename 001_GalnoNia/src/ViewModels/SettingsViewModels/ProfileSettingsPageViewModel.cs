@@ -155,10 +155,7 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
         {
             if (result.Result == ButtonResult.OK)
             {
-                if (result.Result == ButtonResult.OK)
-                {
-                    Refresh();
-                }
+                Refresh();
             }
         });
     }
@@ -205,10 +202,7 @@ public class ProfileSettingsPageViewModel : ViewModelBase, IDisposable
         {
             if (result.Result == ButtonResult.OK)
             {
-                if (result.Result == ButtonResult.OK)
-                {
-                    Refresh();
-                }
+                Refresh();
             }
         });
     }

@@ -8,6 +8,6 @@ public partial class ParentManageDialogView : UserControl
     public ParentManageDialogView()
     {
         // Loads the markup, whose AutoWireViewModel setting attaches the view model.
-        InitializeComponent(true);    
+        InitializeComponent();
     }
 }
