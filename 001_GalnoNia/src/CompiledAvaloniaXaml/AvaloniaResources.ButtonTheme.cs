@@ -14,7 +14,7 @@ using Avalonia.Media.Transformation;
 using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml {
-    public partial class dg {
+    public partial class AvaloniaResources {
         /// <summary>
         /// Control theme for every Button: base setters first, then nested styles that override
         /// them for the pointer-over, pressed and disabled states.

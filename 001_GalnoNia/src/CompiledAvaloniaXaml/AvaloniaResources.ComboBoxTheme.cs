@@ -10,7 +10,7 @@ using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml {
-    public partial class dg
+    public partial class AvaloniaResources
     {
         private partial class XamlClosure_91 {
             public static object Build(global::System.IServiceProvider serviceProvider)

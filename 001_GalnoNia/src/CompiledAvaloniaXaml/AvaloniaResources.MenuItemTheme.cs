@@ -11,7 +11,7 @@ using Avalonia.Styling;
 
 namespace CompiledAvaloniaXaml
 {
-    public partial class dg
+    public partial class AvaloniaResources
     {
         private partial class XamlClosure_107
         {
