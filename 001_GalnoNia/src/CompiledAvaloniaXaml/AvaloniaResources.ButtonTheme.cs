@@ -25,7 +25,7 @@ namespace CompiledAvaloniaXaml {
 
                 // Alpha is zero, so the fill is fully transparent until a state style sets a
                 // brush.
-                theme.Setters.Add(new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(16777215u)));
+                theme.Setters.Add(new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
                 theme.Setters.Add(new Setter(TemplatedControl.ForegroundProperty, new DynamicResourceExtension("ButtonForeground")));
                 theme.Setters.Add(new Setter(TemplatedControl.BorderBrushProperty, new DynamicResourceExtension("ButtonBorderBrush")));
                 theme.Setters.Add(new Setter(TemplatedControl.BorderThicknessProperty, new Thickness(0d, 0d, 0d, 0d)));
@@ -37,14 +37,13 @@ namespace CompiledAvaloniaXaml {
                 // and restoring are animated rather than snapping.
                 theme.Setters.Add(new Setter(Visual.RenderTransformProperty, TransformOperations.Parse("none")));
                 theme.Setters.Add(new Setter(Visual.ClipToBoundsProperty, false));
-                // 750000 ticks is 75 ms, the time for the pressed scale to take effect and to
-                // return.
+                // 75 ms is the time for the pressed scale to take effect and to return.
                 theme.Setters.Add(new Setter(Animatable.TransitionsProperty, new Transitions
                 {
                     new TransformOperationsTransition
                     {
                         Property = Visual.RenderTransformProperty,
-                        Duration = TimeSpan.FromTicks(750000)
+                        Duration = TimeSpan.FromMilliseconds(75)
                     }
                 }));
                 // Template is built per button, and the nested styles below rely on the border it
@@ -88,11 +87,11 @@ namespace CompiledAvaloniaXaml {
                     // Registering the part lets styles and code find it by name within this
                     // template's scope.
                     scope.Register("PART_MainBorder", border);
-                    border.Bind(Border.BackgroundProperty, (IBinding)new TemplateBinding(TemplatedControl.BackgroundProperty).ProvideValue());
-                    border.Bind(Border.BorderBrushProperty, (IBinding)new TemplateBinding(TemplatedControl.BorderBrushProperty).ProvideValue());
-                    border.Bind(Border.BorderThicknessProperty, (IBinding)new TemplateBinding(TemplatedControl.BorderThicknessProperty).ProvideValue());
-                    border.Bind(Border.CornerRadiusProperty, (IBinding)new TemplateBinding(TemplatedControl.CornerRadiusProperty).ProvideValue());
-                    border.Bind(Decorator.PaddingProperty, (IBinding)new TemplateBinding(TemplatedControl.PaddingProperty).ProvideValue());
+                    border.Bind(Border.BackgroundProperty, new TemplateBinding(TemplatedControl.BackgroundProperty).ProvideValue());
+                    border.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty).ProvideValue());
+                    border.Bind(Border.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty).ProvideValue());
+                    border.Bind(Border.CornerRadiusProperty, new TemplateBinding(TemplatedControl.CornerRadiusProperty).ProvideValue());
+                    border.Bind(Decorator.PaddingProperty, new TemplateBinding(TemplatedControl.PaddingProperty).ProvideValue());
                     // Fully transparent zero-size shadow, set at template priority so styles can
                     // still replace it.
                     border.SetValue(Border.BoxShadowProperty, BoxShadows.Parse("0 0 0 0 #00000000"), BindingPriority.Template);
@@ -106,19 +105,19 @@ namespace CompiledAvaloniaXaml {
                     scope.Register("PART_ContentPresenter", presenter);
                     // The presenter draws no fill, border or corner of its own; the outer border
                     // alone shows the themed look.
-                    presenter.SetValue(ContentPresenter.BackgroundProperty, (IBrush)new ImmutableSolidColorBrush(16777215u), BindingPriority.Template);
-                    presenter.SetValue(ContentPresenter.BorderBrushProperty, (IBrush)new ImmutableSolidColorBrush(16777215u), BindingPriority.Template);
+                    presenter.SetValue(ContentPresenter.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent), BindingPriority.Template);
+                    presenter.SetValue(ContentPresenter.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.Transparent), BindingPriority.Template);
                     presenter.SetValue(ContentPresenter.BorderThicknessProperty, new Thickness(0d, 0d, 0d, 0d), BindingPriority.Template);
                     presenter.SetValue(ContentPresenter.CornerRadiusProperty, new CornerRadius(0d, 0d, 0d, 0d), BindingPriority.Template);
-                    presenter.Bind(ContentPresenter.ContentProperty, (IBinding)new TemplateBinding(ContentControl.ContentProperty).ProvideValue());
-                    presenter.Bind(ContentPresenter.ContentTemplateProperty, (IBinding)new TemplateBinding(ContentControl.ContentTemplateProperty).ProvideValue());
+                    presenter.Bind(ContentPresenter.ContentProperty, new TemplateBinding(ContentControl.ContentProperty).ProvideValue());
+                    presenter.Bind(ContentPresenter.ContentTemplateProperty, new TemplateBinding(ContentControl.ContentTemplateProperty).ProvideValue());
                     // Padding already comes from the border's template binding, so a nonzero value
                     // here would pad the content twice.
                     presenter.SetValue(ContentPresenter.PaddingProperty, new Thickness(0d, 0d, 0d, 0d), BindingPriority.Template);
                     // An underscore in text content marks an access key.
                     presenter.SetValue(ContentPresenter.RecognizesAccessKeyProperty, true, BindingPriority.Template);
-                    presenter.Bind(ContentPresenter.HorizontalContentAlignmentProperty, (IBinding)new TemplateBinding(ContentControl.HorizontalContentAlignmentProperty).ProvideValue());
-                    presenter.Bind(ContentPresenter.VerticalContentAlignmentProperty, (IBinding)new TemplateBinding(ContentControl.VerticalContentAlignmentProperty).ProvideValue());
+                    presenter.Bind(ContentPresenter.HorizontalContentAlignmentProperty, new TemplateBinding(ContentControl.HorizontalContentAlignmentProperty).ProvideValue());
+                    presenter.Bind(ContentPresenter.VerticalContentAlignmentProperty, new TemplateBinding(ContentControl.VerticalContentAlignmentProperty).ProvideValue());
                     presenter.EndInit();
                     border.EndInit();
                     return border;

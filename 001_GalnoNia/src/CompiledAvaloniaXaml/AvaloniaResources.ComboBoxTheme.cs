@@ -6,6 +6,7 @@ using Avalonia.Layout;
 using Avalonia.Markup.Xaml.MarkupExtensions;
 using Avalonia.Markup.Xaml.Templates;
 using Avalonia.Markup.Xaml.XamlIl.Runtime;
+using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 
@@ -13,9 +14,9 @@ namespace CompiledAvaloniaXaml {
     public partial class AvaloniaResources
     {
         private partial class XamlClosure_91 {
-            public static object Build(global::System.IServiceProvider serviceProvider)
+            public static object Build(IServiceProvider serviceProvider)
             {
-                var theme = new ControlTheme(typeof(ComboBox))
+                return new ControlTheme(typeof(ComboBox))
                 {
                     Setters =
                     {
@@ -23,7 +24,7 @@ namespace CompiledAvaloniaXaml {
                         new Setter(Control.FocusAdornerProperty, null),
                         new Setter(ComboBox.MaxDropDownHeightProperty, 504d),
                         new Setter(TemplatedControl.ForegroundProperty, new DynamicResourceExtension("TextForegroundBrush")),
-                        new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(16777215U)),
+                        new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)),
                         new Setter(TemplatedControl.BorderBrushProperty, new DynamicResourceExtension("TabBrush")),
                         new Setter(TemplatedControl.BorderThicknessProperty, new Thickness(2)),
                         new Setter(TemplatedControl.CornerRadiusProperty, new CornerRadius(6)),
@@ -110,7 +111,6 @@ namespace CompiledAvaloniaXaml {
                         }
                     }
                 };
-                return theme;
             }
         }
     }

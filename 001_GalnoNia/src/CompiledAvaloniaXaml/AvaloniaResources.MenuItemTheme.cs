@@ -6,6 +6,7 @@ using Avalonia.Controls.Shapes;
 using Avalonia.Markup.Xaml.MarkupExtensions;
 using Avalonia.Markup.Xaml.Templates;
 using Avalonia.Markup.Xaml.XamlIl.Runtime;
+using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 
@@ -40,7 +41,7 @@ namespace CompiledAvaloniaXaml
                 theme.Add(DynamicSetter(TemplatedControl.ForegroundProperty, "TextForegroundBrush"));
                 // The alpha byte is 00, so this brush is fully transparent. The entry shows no
                 // fill of its own until a state style sets one.
-                theme.Add(new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu)));
+                theme.Add(new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
                 theme.Add(DynamicSetter(TemplatedControl.PaddingProperty, "MenuFlyoutItemThemePaddingNarrow"));
                 theme.Add(new Setter(TemplatedControl.TemplateProperty, new ControlTemplate
                 {

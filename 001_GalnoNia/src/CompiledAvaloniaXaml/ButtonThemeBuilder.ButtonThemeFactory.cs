@@ -47,7 +47,7 @@ namespace CompiledAvaloniaXaml
                     new FuncControlTemplate((parent, nameScope) => BorderTemplateFactory.Build(nameScope))));
 
                 var pointerOverStyle = new Style(x => x.Nesting().Class(":pointerover").Template().OfType<Border>().Name("PART_MainBorder"));
-                pointerOverStyle.Setters.Add(new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu)));
+                pointerOverStyle.Setters.Add(new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
                 theme.Children.Add(pointerOverStyle);
 
                 var pressedStyle = new Style(x => x.Nesting().Class(":pressed"));
@@ -55,7 +55,7 @@ namespace CompiledAvaloniaXaml
                 theme.Children.Add(pressedStyle);
 
                 var pressedBorderStyle = new Style(x => x.Nesting().Class(":pressed").Template().OfType<Border>().Name("PART_MainBorder"));
-                pressedBorderStyle.Setters.Add(new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu)));
+                pressedBorderStyle.Setters.Add(new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
                 theme.Children.Add(pressedBorderStyle);
 
                 var disabledStyle = new Style(x => x.Nesting().Class(":disabled").Template().OfType<Border>().Name("PART_MainBorder"));
@@ -86,8 +86,8 @@ namespace CompiledAvaloniaXaml
                     border.Child = contentPresenter;
                     contentPresenter.Name = "PART_ContentPresenter";
                     nameScope.Register("PART_ContentPresenter", contentPresenter);
-                    contentPresenter.SetValue(ContentPresenter.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu), BindingPriority.Template);
-                    contentPresenter.SetValue(ContentPresenter.BorderBrushProperty, new ImmutableSolidColorBrush(0x00FFFFFFu), BindingPriority.Template);
+                    contentPresenter.SetValue(ContentPresenter.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent), BindingPriority.Template);
+                    contentPresenter.SetValue(ContentPresenter.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.Transparent), BindingPriority.Template);
                     contentPresenter.SetValue(ContentPresenter.BorderThicknessProperty, new Thickness(0), BindingPriority.Template);
                     contentPresenter.SetValue(ContentPresenter.CornerRadiusProperty, new CornerRadius(0), BindingPriority.Template);
                     ContentBindingSetters.SetContentBinding(contentPresenter, BindingPriority.Template, new TemplateBinding(ContentControl.ContentProperty));
@@ -111,7 +111,7 @@ namespace CompiledAvaloniaXaml
                             target.Bind(ContentPresenter.ContentProperty, value);
                             return;
                         }
-                        target.SetValue(ContentPresenter.ContentProperty, (object)value, priority);
+                        target.SetValue(ContentPresenter.ContentProperty, value, priority);
                     }
                 }
             }

@@ -44,7 +44,7 @@ namespace CompiledAvaloniaXaml
                 // would give later resource lookups the wrong parent.
                 context.PushParent(theme);
                 theme.TargetType = typeof(Button);
-                theme.Add(new Setter { Property = TemplatedControl.BackgroundProperty, Value = new ImmutableSolidColorBrush(16777215) });
+                theme.Add(new Setter { Property = TemplatedControl.BackgroundProperty, Value = new ImmutableSolidColorBrush(Colors.Transparent) });
 
                 var foregroundSetter = new Setter();
                 context.PushParent(foregroundSetter);
@@ -94,7 +94,7 @@ namespace CompiledAvaloniaXaml
                 // An explicit "none" transform gives the render-transform transition a defined
                 // start and end value, so pressing animates between this and scale(0.94) in both
                 // directions.
-                renderTransformSetter.Value = (ITransform)new TransformConverter().ConvertFrom((ITypeDescriptorContext)context, CultureInfo.InvariantCulture, "none");
+                renderTransformSetter.Value = new TransformConverter().ConvertFrom((ITypeDescriptorContext)context, CultureInfo.InvariantCulture, "none");
                 context.PopParent();
                 theme.Add(renderTransformSetter);
 
@@ -107,9 +107,8 @@ namespace CompiledAvaloniaXaml
                 // state styles below switch without a transition.
                 var transformTransition = new TransformOperationsTransition();
                 transformTransition.Property = Visual.RenderTransformProperty;
-                // 750000 ticks of 100 ns each is 75 ms, the length of the press shrink and of the
-                // release back to full size.
-                transformTransition.Duration = TimeSpan.FromTicks(750000);
+                // 75 ms is the length of the press shrink and of the release back to full size.
+                transformTransition.Duration = TimeSpan.FromMilliseconds(75);
                 transitions.Add(transformTransition);
                 transitionsSetter.Value = transitions;
                 theme.Add(transitionsSetter);
@@ -129,7 +128,7 @@ namespace CompiledAvaloniaXaml
                 // registered in MainBorderTemplateFactory, or this style and the pressed and
                 // disabled styles match nothing.
                 pointerOverStyle.Selector = Selectors.Name(Selectors.OfType(Selectors.Template(Selectors.Class(Selectors.Nesting(null), ":pointerover")), typeof(Border)), "PART_MainBorder");
-                pointerOverStyle.Add(new Setter { Property = Border.BackgroundProperty, Value = new ImmutableSolidColorBrush(16777215) });
+                pointerOverStyle.Add(new Setter { Property = Border.BackgroundProperty, Value = new ImmutableSolidColorBrush(Colors.Transparent) });
                 var pointerOverBorderSetter = new Setter();
                 context.PushParent(pointerOverBorderSetter);
                 pointerOverBorderSetter.Property = Border.BorderBrushProperty;
@@ -152,7 +151,7 @@ namespace CompiledAvaloniaXaml
                 // Scales the whole button to 94% while it is pressed, for example a 100-pixel-wide
                 // button draws at 94 pixels. Layout keeps the unscaled size, so neighbouring
                 // controls do not move.
-                pressedTransformSetter.Value = (ITransform)new TransformConverter().ConvertFrom((ITypeDescriptorContext)context, CultureInfo.InvariantCulture, "scale(0.94)");
+                pressedTransformSetter.Value = new TransformConverter().ConvertFrom((ITypeDescriptorContext)context, CultureInfo.InvariantCulture, "scale(0.94)");
                 context.PopParent();
                 pressedStyle.Add(pressedTransformSetter);
                 context.PopParent();
@@ -163,7 +162,7 @@ namespace CompiledAvaloniaXaml
                 pressedBorderStyle.Selector = Selectors.Name(Selectors.OfType(Selectors.Template(Selectors.Class(Selectors.Nesting(null), ":pressed")), typeof(Border)), "PART_MainBorder");
                 // The pressed and pointer-over states write the Border's Background directly and
                 // use the same brush value as the theme's default background.
-                pressedBorderStyle.Add(new Setter { Property = Border.BackgroundProperty, Value = new ImmutableSolidColorBrush(16777215) });
+                pressedBorderStyle.Add(new Setter { Property = Border.BackgroundProperty, Value = new ImmutableSolidColorBrush(Colors.Transparent) });
                 var pressedBorderSetter = new Setter();
                 context.PushParent(pressedBorderSetter);
                 pressedBorderSetter.Property = Border.BorderBrushProperty;
@@ -224,7 +223,7 @@ namespace CompiledAvaloniaXaml
 
                     context.IntermediateRoot = new Border();
                     var mainBorder = (Border)context.IntermediateRoot;
-                    ((ISupportInitialize)mainBorder).BeginInit();
+                    mainBorder.BeginInit();
                     mainBorder.Name = "PART_MainBorder";
                     // The element is registered in the template name scope so the button can find
                     // it by name after the template is applied.
@@ -242,14 +241,14 @@ namespace CompiledAvaloniaXaml
                     mainBorder.SetValue<BoxShadows>(Border.BoxShadowProperty, BoxShadows.Parse("0 0 0 0 #00000000"), BindingPriority.Template);
 
                     var contentPresenter = new ContentPresenter();
-                    ((ISupportInitialize)contentPresenter).BeginInit();
+                    contentPresenter.BeginInit();
                     mainBorder.Child = contentPresenter;
                     contentPresenter.Name = "PART_ContentPresenter";
                     context.AvaloniaNameScope.Register("PART_ContentPresenter", contentPresenter);
                     // The presenter's own background, border and corner radius are fixed at
                     // Template priority, so it draws no second frame inside the main border.
-                    contentPresenter.SetValue<IBrush>(ContentPresenter.BackgroundProperty, new ImmutableSolidColorBrush(16777215), BindingPriority.Template);
-                    contentPresenter.SetValue<IBrush>(ContentPresenter.BorderBrushProperty, new ImmutableSolidColorBrush(16777215), BindingPriority.Template);
+                    contentPresenter.SetValue<IBrush>(ContentPresenter.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent), BindingPriority.Template);
+                    contentPresenter.SetValue<IBrush>(ContentPresenter.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.Transparent), BindingPriority.Template);
                     contentPresenter.SetValue<Thickness>(ContentPresenter.BorderThicknessProperty, new Thickness(0.0, 0.0, 0.0, 0.0), BindingPriority.Template);
                     contentPresenter.SetValue<CornerRadius>(ContentPresenter.CornerRadiusProperty, new CornerRadius(0.0, 0.0, 0.0, 0.0), BindingPriority.Template);
                     ContentPresenterSetters.SetContentBinding(contentPresenter, BindingPriority.Template, new TemplateBinding(ContentControl.ContentProperty).ProvideValue());
@@ -264,8 +263,8 @@ namespace CompiledAvaloniaXaml
                     // centre by the theme.
                     AvaloniaObjectExtensions.Bind(contentPresenter, ContentPresenter.HorizontalContentAlignmentProperty, new TemplateBinding(ContentControl.HorizontalContentAlignmentProperty).ProvideValue());
                     AvaloniaObjectExtensions.Bind(contentPresenter, ContentPresenter.VerticalContentAlignmentProperty, new TemplateBinding(ContentControl.VerticalContentAlignmentProperty).ProvideValue());
-                    ((ISupportInitialize)contentPresenter).EndInit();
-                    ((ISupportInitialize)mainBorder).EndInit();
+                    contentPresenter.EndInit();
+                    mainBorder.EndInit();
                     return mainBorder;
                 }
 
