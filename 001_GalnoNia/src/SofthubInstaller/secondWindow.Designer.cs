@@ -162,7 +162,7 @@ namespace SofthubInstaller
                 {
                     timeout = 4_000;
                 }
-                MessageBoxTimeoutA((IntPtr)0, "Softhub is exiting\r\nplease wait for a minute ...", "tip", 0, 0, timeout);
+                MessageBoxTimeoutA(IntPtr.Zero, "Softhub is exiting\r\nplease wait for a minute ...", "tip", 0, 0, timeout);
             });
             OnlyDockerStopAndRemoveOrchestratorVhubzz();
         }
@@ -286,7 +286,7 @@ namespace SofthubInstaller
         private void buttonUpdate_Click(object sender, EventArgs e)
         {
 
-            MessageBoxTimeoutA((IntPtr)0, "Check new version", "tip", 0, 0, 2000);
+            MessageBoxTimeoutA(IntPtr.Zero, "Check new version", "tip", 0, 0, 2000);
             updateStatus();
             labelUpdateTip.Text = "";
             if (!update)
@@ -297,7 +297,7 @@ namespace SofthubInstaller
             {
                 // get current docker image env
                 string env = getResult("docker inspect --format='{{.Config.Cmd}}' orchestrator-vhubzz |tr -d '[]'");
-                MessageBoxTimeoutA((IntPtr)0, "Start update", "tip", 0, 0, 4000);
+                MessageBoxTimeoutA(IntPtr.Zero, "Start update", "tip", 0, 0, 4000);
                 //docker stop,remove container
                 OnlyDockerStopAndRemoveOrchestratorVhubzz();
 
