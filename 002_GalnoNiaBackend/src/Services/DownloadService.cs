@@ -10,6 +10,7 @@ using GalnoNia.Backend.Services.Models;
 using GalnoNia.Backend.Services.Requests;
 using GalnoNia.Backend.Utils;
 using GalnoNia.Native.Services;
+using GalnoNia.Native.Utils;
 
 namespace GalnoNia.Backend.Services;
 
@@ -30,11 +31,11 @@ public class DownloadService
     private object _progressChangedLock = new object();
     public async Task<bool> IsUpdateAvailable(Product product, string dir)
     {
-        var hashFilePath = dir + "/tmp_computed_hash.json";
-        var existedHashFilePath = dir + "/computed_hash.json";
+        var hashFilePath = dir + "/" + Constants.TMP_COMPUTED_HASH_FILENAME;
+        var existedHashFilePath = dir + "/" + Constants.COMPUTED_HASH_FILENAME;
         var platformFolderName = CommonHelper.GetPlatformFolderName();
         
-        var requestResult = await WebService.ExecuteRequestTaskAsync(new FileRequest(product.DownloadLink + "/" + platformFolderName + "/" + "computed_hash.json", hashFilePath));
+        var requestResult = await WebService.ExecuteRequestTaskAsync(new FileRequest(product.DownloadLink + "/" + platformFolderName + "/" + Constants.COMPUTED_HASH_FILENAME, hashFilePath));
 
         if (requestResult.IsExecutedNormally)
         {
@@ -73,14 +74,14 @@ public class DownloadService
     public async Task DownloadApp(Product product, bool isUpdate, bool checkRealFiles, string dir, string outDir, Action<DownloadData> progressChanged,
         CancellationToken cancellationToken)
     {
-        var hashFilePath = dir + "/tmp_computed_hash.json";
-        var existedHashFilePath = dir + "/computed_hash.json";
+        var hashFilePath = dir + "/" + Constants.TMP_COMPUTED_HASH_FILENAME;
+        var existedHashFilePath = dir + "/" + Constants.COMPUTED_HASH_FILENAME;
         var platformFolderName = CommonHelper.GetPlatformFolderName();
         
         _currentDownloadSpeedHandler += progressChanged;
         
         ProgressService.AddWaiter();
-        var requestResult = await WebService.ExecuteRequestTaskAsync(new FileRequest(product.DownloadLink + "/" + platformFolderName + "/" + "computed_hash.json", hashFilePath));
+        var requestResult = await WebService.ExecuteRequestTaskAsync(new FileRequest(product.DownloadLink + "/" + platformFolderName + "/" + Constants.COMPUTED_HASH_FILENAME, hashFilePath));
 
         if (requestResult.IsExecutedNormally)
         {
@@ -140,7 +141,7 @@ public class DownloadService
                     }
                     
                     var hash = hashArray[i];
-                    progressChanged?.Invoke(new DownloadData { UpdateType = DownloadUpdateType.Progress, Progress = (float)i / (float)hashArray.Length });
+                    progressChanged?.Invoke(new DownloadData { UpdateType = DownloadUpdateType.Progress, Progress = (float)i / hashArray.Length });
                     
                     if (!IsInsideFolder(outDir, hash.Key))
                     {
@@ -160,7 +161,7 @@ public class DownloadService
                     }
                 }
                 
-                await DownloadFile(product.DownloadLink + "/" + platformFolderName + "/" + "computed_hash.json", existedHashFilePath, cancellationToken);
+                await DownloadFile(product.DownloadLink + "/" + platformFolderName + "/" + Constants.COMPUTED_HASH_FILENAME, existedHashFilePath, cancellationToken);
                 
                 SettingsService.AddProduct(product, dir);
                 SettingsService.SaveSettings();
@@ -178,12 +179,12 @@ public class DownloadService
 
     }
     
-    private async Task DownloadFile(string downloadLink, string outDir, CancellationToken cancellationToken)
+    private async Task DownloadFile(string downloadLink, string filePath, CancellationToken cancellationToken)
     {
-        if (File.Exists(outDir))
-            File.Delete(outDir);
+        if (File.Exists(filePath))
+            File.Delete(filePath);
         
-        var result = await WebService.ExecuteRequestTaskAsync(new FileRequest(downloadLink, outDir!, onProgressChange: ProgressChangedSafe, cancellationToken: cancellationToken));
+        var result = await WebService.ExecuteRequestTaskAsync(new FileRequest(downloadLink, filePath, onProgressChange: ProgressChangedSafe, cancellationToken: cancellationToken));
         
         var succeeded = result.IsExecutedNormally;
         // A failed file stops the install before it is saved; a cancelled one is left to the
@@ -233,7 +234,7 @@ public class DownloadService
         }
 
         _frameTotalBytes += bytes;
-        _totalDownloadedBytes += (ulong)bytes;
+        _totalDownloadedBytes += bytes;
         _currentDownloadSpeedHandler?.Invoke(new DownloadData { UpdateType = DownloadUpdateType.Diff, CurrentAndTotal = (_totalDownloadedBytes, _totalRequiredBytes) });
     }
     
