@@ -101,14 +101,14 @@ public class SecurityService : ISecurityService
             return (string.Empty, string.Empty);
         }
         
-        if (!File.Exists(Path.Combine(_credFilesLocation, "user_cred.huc")))
+        if (!File.Exists(Path.Combine(_credFilesLocation, Constants.USER_CRED_FILENAME)))
         {
             SetCurrentUser(null);
             return (string.Empty, string.Empty);
         }
         
         var serializer = new CryptedBinSerializer<XmlCredHolderClass>();
-        var result = serializer.Deserialize(Path.Combine(_credFilesLocation, "user_cred.huc"));
+        var result = serializer.Deserialize(Path.Combine(_credFilesLocation, Constants.USER_CRED_FILENAME));
 
         if (string.IsNullOrWhiteSpace(result.Login) || string.IsNullOrWhiteSpace(result.Token))
         {
@@ -124,7 +124,7 @@ public class SecurityService : ISecurityService
         RemoveUserCredential();
 
         var serializer = new CryptedBinSerializer<XmlCredHolderClass>();
-        serializer.Serialize(Path.Combine(_credFilesLocation, "user_cred.huc"), new XmlCredHolderClass
+        serializer.Serialize(Path.Combine(_credFilesLocation, Constants.USER_CRED_FILENAME), new XmlCredHolderClass
         {
             Login = login,
             Token = token
@@ -139,10 +139,10 @@ public class SecurityService : ISecurityService
             return;
         }
         
-        if (!File.Exists(Path.Combine(_credFilesLocation, "user_cred.huc")))
+        if (!File.Exists(Path.Combine(_credFilesLocation, Constants.USER_CRED_FILENAME)))
             return;
         
-        File.Delete(Path.Combine(_credFilesLocation, "user_cred.huc"));
+        File.Delete(Path.Combine(_credFilesLocation, Constants.USER_CRED_FILENAME));
     }
 
     public void SetCurrentUser(User? user)

@@ -18,7 +18,7 @@ namespace GalnoNia.Backend.Services;
 
 public class SettingsService : ISettingsService
 {
-    private static readonly string _settingsFileLocation = Path.Combine(PlatformUtils.GetApplicationDataFolder(), "SoftHubSettings");
+    private static readonly string _settingsFileLocation = Path.Combine(PlatformUtils.GetApplicationDataFolder(), Constants.SOFTHUB_SETTINGS_FOLDER);
     private static readonly string _settingsFileName = "SoftHubStaticSettings.shs";
     private static readonly string _settingsFullPath = Path.Combine(_settingsFileLocation, _settingsFileName);
 
@@ -129,14 +129,14 @@ public class SettingsService : ISettingsService
     {
         if (_currentSettings == null) return AppStaticData.AvailableLanguages.FirstOrDefault()!;
         
-        var lang = ( _currentSettings.AppLanguage ??= "en" )!;
+        _currentSettings.AppLanguage ??= "en";
 
         return AppStaticData.AvailableLanguages.FirstOrDefault(x => x.Name.ToLower() == _currentSettings.AppLanguage.ToLower())!;
     }
 
     public void SetAppLanguage(Language language)
     {
-        LocalizationManager.CurrentLanguage = CultureInfo.GetCultureInfo(language.Name.ToString().ToLower());
+        LocalizationManager.CurrentLanguage = CultureInfo.GetCultureInfo(language.Name.ToLower());
     }
 
     public Theme GetAppTheme()

@@ -38,7 +38,7 @@ public class SoftHubUpdater
 
             var tmpSoftHubDir = currentSoftHubDir.TrimEnd('/')
                     .TrimEnd('\\') +
-                "/temp_softhub_update";
+                "/" + Constants.SOFTHUB_TEMP_UPDATE_FOLDER;
             LoggingService.Info("Current tmp folder is: " + tmpSoftHubDir);
             DirectoryService.DeleteEverythingUnderDirectory(tmpSoftHubDir);
 
@@ -81,16 +81,15 @@ public class SoftHubUpdater
 
         var filesPaths = Directory.GetFiles(source, "*", SearchOption.AllDirectories);
 
-        var filesPathsLength = filesPaths.Length;
-        for (var i = 0; i < filesPathsLength; i++)
+        for (var i = 0; i < filesPaths.Length; i++)
         {
             var path = filesPaths[i];
             var relativePath = Path.GetRelativePath(source, path).Trim('/').Trim('\\');
 
-            if (relativePath.Contains("updater__"))
+            if (relativePath.Contains(Constants.UPDATER_FOLDER_NAME))
             {
                 LoggingService.Info(
-                    $"Updating {"GalnoNia.Updater"}... Real path: {path}, Relative: {relativePath}");
+                    $"Updating GalnoNia.Updater... Real path: {path}, Relative: {relativePath}");
 
                 var resultPath = destination + '/' + relativePath;
 
@@ -115,14 +114,13 @@ public class SoftHubUpdater
         var currentSoftHubDir = Environment.CurrentDirectory;
 
         var updaterPath =
-            $"{currentSoftHubDir.TrimEnd('/').TrimEnd('\\')}/{"updater__"}/{"GalnoNia.Updater"}{PlatformUtils.GetExtensionStabled(true)}";
+            $"{currentSoftHubDir.TrimEnd('/').TrimEnd('\\')}/{Constants.UPDATER_FOLDER_NAME}/GalnoNia.Updater{PlatformUtils.GetExtensionStabled(true)}";
 
         LoggingService.Info("Trying to run updater under the path: " + updaterPath);
         if (File.Exists(updaterPath))
         {
             if (PlatformUtils.IsWindows())
             {
-                var updaterPathPathVar = updaterPath;
                 var process = new Process
                 {
                     StartInfo =
@@ -131,7 +129,7 @@ public class SoftHubUpdater
                         // The verb takes effect only through the shell.
                         UseShellExecute = true,
                         Verb = "runas",
-                        FileName = updaterPathPathVar
+                        FileName = updaterPath
                     }
                 };
                 process.Start();
@@ -143,7 +141,7 @@ public class SoftHubUpdater
                 if (PlatformUtils.IsOSX())
                 {
                     var iconRootUpdater =
-                        $"{currentSoftHubDir.TrimEnd('/').TrimEnd('\\') + "/updater__"}/logo.icns";
+                        $"{currentSoftHubDir.TrimEnd('/').TrimEnd('\\')}/{Constants.UPDATER_FOLDER_NAME}/logo.icns";
                     if (File.Exists(iconRootUpdater))
                         try
                         {
