@@ -190,15 +190,14 @@ namespace GalnoNia.Backend.Database.Services
 
         public async Task<byte[]> TryGetImageTaskAsync()
         {
-            var col = new NameValueCollection();
-            var request = new GetRequest(col);
+            var request = new GetRequest(new NameValueCollection());
             var requestResult =
                 await DatabaseService.GetRequestTaskAsync(request, DatabaseMethods.UserTryGetImage);
 
             // If the reply is not an image media type, or it has no content type, an empty array
             // is returned instead of the body.
             if (!requestResult.IsExecutedNormally ||
-                ((bool?)request?.Response?.Content.Headers.ContentType?.MediaType.Contains("image") ?? false) == false)
+                (request?.Response?.Content.Headers.ContentType?.MediaType.Contains("image") ?? false) == false)
                 return new byte[] { };
 
             return await request.Response.Content.ReadAsByteArrayAsync();
