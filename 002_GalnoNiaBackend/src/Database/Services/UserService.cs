@@ -126,7 +126,7 @@ namespace GalnoNia.Backend.Database.Services
 
         public async Task<AuthResult> TryVerifyEmailTaskAsync(string email, bool shouldExist) => await SendTryVerifyEmailRequestAsync(email, shouldExist);
 
-        public async Task<AuthResult> TryResetPasswordTaskAsync(string email, string newPassword, string code) => await SendTryResetEmailRequestAsync(email, newPassword, code);
+        public async Task<AuthResult> TryResetPasswordTaskAsync(string email, string newPassword, string code) => await SendTryResetPasswordRequestAsync(email, newPassword, code);
 
         public async Task<AuthResult> TryChangeLoginTaskAsync(string email, string code)
         {
@@ -292,7 +292,7 @@ namespace GalnoNia.Backend.Database.Services
             return new AuthResult() { ServerReply = requestResult.GetResult<string>(), StatusCode = requestResult.StatusCode };
         }
 
-        private async Task<AuthResult> SendTryResetEmailRequestAsync(string email, string newPassword, string code)
+        private async Task<AuthResult> SendTryResetPasswordRequestAsync(string email, string newPassword, string code)
         {
             var data = new NameValueCollection()
             {
