@@ -163,6 +163,14 @@ public class DownloadService
                 
                 await DownloadFile(product.DownloadLink + "/" + platformFolderName + "/" + Constants.COMPUTED_HASH_FILENAME, existedHashFilePath, cancellationToken);
                 
+                // A cancel during the last file (or the hash file) ends as the loop's does.
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    OnCancel(dir);
+                    OnEnd(progressChanged);
+                    return;
+                }
+                
                 SettingsService.AddProduct(product, dir);
                 SettingsService.SaveSettings();
             }

@@ -28,7 +28,7 @@ public class InputDialogViewModel : DialogViewModelBase
 	private string _fieldText;
 	private string _hintText;
 	private string _errorText;
-	private string _resultText;
+	private string _resultText = "";
 	private bool _isErrorVisible;
 	private bool _isHintTextVisible;
 	private bool _disableAllButtons;

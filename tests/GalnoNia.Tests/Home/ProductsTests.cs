@@ -17,6 +17,7 @@ using GalnoNia.ViewModels.DialogViewModels;
 using GalnoNia.ViewModels.HomeViewModels;
 using GalnoNia.Views.HomeViews;
 using Xunit;
+using static GalnoNia.Tests.Backend.Backend;
 
 namespace GalnoNia.Tests.Home;
 
@@ -77,6 +78,28 @@ public class ProductsTests
     public async Task CancelDuringDownloadStopsAndCleansTheFolder()
     {
         await OpenPageAsync();
+        // Yes at once, before the first file.
+        await CancelInstallAsync(confirm => confirm.YesCommand.Execute(null));
+
+        // Yes during the last file: a served build of one file of many chunks, Yes at its first chunk.
+        using (ServeFile("Products/demo/current.txt", "one"))
+        using (ServeFile(Path.Combine("Products/demo/one", CommonHelper.GetPlatformFolderName(), "big.bin"), new string('x', 1 << 20)))
+            await CancelInstallAsync(confirm =>
+            {
+                PropertyChangedEventHandler yes = null;
+                yes = (_, e) =>
+                {
+                    if (e.PropertyName != nameof(Product.DownloadProgress)) return;
+                    Demo.PropertyChanged -= yes;
+                    confirm.YesCommand.Execute(null);
+                };
+                Demo.PropertyChanged += yes;
+            });
+    }
+
+    /// <summary>Installs the demo, opens the cancel's confirm dialog and hands it to answer, then checks nothing stays.</summary>
+    private async Task CancelInstallAsync(Action<ConfirmDialogViewModel> answer)
+    {
         var parent = TestApp.NewFolder();
         Picker.Next = parent;
         Vm.InstallAppCommand.Execute(Demo);
@@ -86,7 +109,7 @@ public class ProductsTests
 
         try
         {
-            (await TestApp.OpenDialog<ConfirmDialogViewModel>(() => Vm.CancelDownloadCommand.Execute(Demo))).YesCommand.Execute(null);
+            answer(await TestApp.OpenDialog<ConfirmDialogViewModel>(() => Vm.CancelDownloadCommand.Execute(Demo)));
 
             Assert.True(await TestApp.Until(() => !Demo.IsDownloading), "the install did not end");
             Assert.False(Directory.Exists(folder));

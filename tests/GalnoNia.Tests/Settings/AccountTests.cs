@@ -217,9 +217,15 @@ public class AccountTests
             var input = await OpenDialog<InputDialogViewModel>(() => page.EditNicknameCommand.Execute(null));
             Assert.Equal(LocalizationManager.GetValue("RegisterDialog.UsernameRules"), input.HintText);
 
+            // OK before anything is typed is refused as an empty field is.
+            input.OKCommand.Execute(null);
+            await Until(() => input.IsErrorVisible, "the notice for the untouched field");
+            Assert.Equal(LocalizationManager.GetValue("ProfileSettingsPage.NicknameExistsError"), input.ErrorText);
+
             input.ResultText = other.Nickname;
             input.OKCommand.Execute(null);
-            await Until(() => input.IsErrorVisible, "the taken-nickname notice");
+            await Until(() => !input.DisableAllButtons, "the server's reply");
+            Assert.True(input.IsErrorVisible);
             Assert.Equal(LocalizationManager.GetValue("ProfileSettingsPage.NicknameExistsError"), input.ErrorText);
 
             var nickname = NewNickname();
